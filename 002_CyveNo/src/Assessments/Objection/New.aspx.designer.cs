@@ -1,0 +1,7 @@
+namespace CyveNo.Assessments.Objection
+{
+    public partial class New
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divShowDescription;
+    }
+}

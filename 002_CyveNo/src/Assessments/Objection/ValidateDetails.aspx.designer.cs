@@ -1,0 +1,7 @@
+namespace CyveNo.Assessments.Objection
+{
+    public partial class ValidateDetails
+    {
+        protected global::System.Web.UI.WebControls.Repeater rptObjectionDetails;
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using CyveNo.Core.Domain;
+using CyveNo.Core.Manager;
+using CyveNo.Utils;
+using CyveNo.Web;
+using GalriNo.Web.WebForms.AppSettings;
+using GalriNo.Extensions;
+
+namespace CyveNo.Assessments
+{
+    public class View : BasePage
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            InitialiseServerVariables();
+        }
+
+        private void InitialiseServerVariables()
+        {
+            var assessmentYears = _entityManager.GetAssessmentYears(false);
+            var assessmentId = assessmentYears.First(x => x.Name == DateTime.Today.Year - 1).Value;
+            
+            ScriptVars.Add("mc", _merchantCode);
+            ScriptVars.Add("sui", GetServiceUserInfoObject); //service user info
+            ScriptVars.Add("yrSr", assessmentYears);
+            ScriptVars.Add("aurl", ResolveUrl(Core.PageRedirectionUrl.AssessmentServiceUrl));
+            ScriptVars.Add("id", assessmentId);
+
+            var arsurl = string.Format("{0}{1}", _entityManager.GetMerchantLocalSettingValue(MerchantLocalSettingEnum.TaxPayerRegServiceUrl).EnsureEndsWith('/')
+                                                , Core.PageRedirectionUrl.AssessmentRepoServiceMethod);
+            var arssamurl = string.Format("{0}{1}", _entityManager.GetMerchantLocalSettingValue(MerchantLocalSettingEnum.TaxPayerRegServiceUrl).EnsureEndsWith('/')
+                                                    , Core.PageRedirectionUrl.ViesAssessmentSummaryMethod);
+
+            ScriptVars.Add("arsurl", arsurl);
+            ScriptVars.Add("arssamurl", arssamurl);
+        }
+
+        protected string PageCaption { get; set; }
+        protected bool IsIndividual { get; set; }
+    }
+}

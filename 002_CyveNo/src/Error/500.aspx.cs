@@ -1,0 +1,12 @@
+using System;
+using System.Web.UI;
+
+namespace CyveNo.Error
+{
+    public partial class _500 : Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}

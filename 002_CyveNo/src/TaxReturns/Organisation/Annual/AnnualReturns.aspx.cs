@@ -1,0 +1,23 @@
+using System;
+using CyveNo.Core;
+using CyveNo.Web;
+
+namespace CyveNo.TaxReturns.Organisation.Annual
+{
+    public partial class AnnualReturns : BasePage
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            InitialiseServerVariables();
+        }
+
+        private void InitialiseServerVariables()
+        {
+            ScriptVars.Add("mc", _merchantCode);
+            ScriptVars.Add("sui", GetServiceUserInfoObject);
+            ScriptVars.Add("yrSr", _entityManager.GetAssessmentYears(false));
+            ScriptVars.Add("aurl", ResolveUrl(PageRedirectionUrl.AssessmentServiceUrl));
+        }
+
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic; 
+
+
+using GalriNo.Domain;
+
+namespace CyveNo.Core.Domain
+{
+    public class CyveNoResponse<TEntity> : GalriNoResponseStatus<TEntity>
+    {
+        public string ReferenceNumber { get; set; }
+    }
+
+    public class CyveNoResponse : CyveNoResponse<string>
+    {
+    }
+
+    public class PageConfirmationDto
+    {
+        public string Utin { get; set; }
+        public string ReferenceNumber { get; set; }
+        public string Description { get; set; }
+        public string ReturnUrl { get; set; }
+        public string ActionUrl { get; set; }
+        public bool ResponseStatus { get; set; }
+        public string ResponseMessage { get; set; }
+        public string ActivationCode { get; set; }
+
+        public List<GalriNo.Utilities.NameValue> ResponseTokens { get; set; }
+    }
+
+    public class PendingTaskSummaryViewModel : GalriNo.Utilities.NameValue<int>
+    {
+        public string Url { get; set; }
+    }
+}

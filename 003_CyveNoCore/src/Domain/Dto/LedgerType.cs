@@ -1,0 +1,8 @@
+namespace CyveNo.Core.Domain.Dto
+{
+    public enum LedgerType
+    {
+        Assessment = 1,
+        Payment
+    }
+}

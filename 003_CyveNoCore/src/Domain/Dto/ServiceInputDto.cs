@@ -1,0 +1,9 @@
+/*
+ * Internal class with no members; it carries no data.
+ */
+namespace CyveNo.Core.Domain.Dto
+{
+    class ServiceInputDto
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveNo.Core.Domain.Dto
+{
+    public enum UserAccountAction
+    {
+        Activate = 1,
+        Deactivate,
+        AccountUnlock
+    }
+}

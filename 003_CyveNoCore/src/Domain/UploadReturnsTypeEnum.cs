@@ -1,0 +1,9 @@
+namespace CyveNo.Core.Domain
+{
+    public enum UploadReturnsTypeEnum
+    {
+        AnnualReturns = 1,
+        MonthlyReturns,
+        AdditionalReturns
+    }
+}

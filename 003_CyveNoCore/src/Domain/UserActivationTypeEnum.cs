@@ -1,0 +1,9 @@
+namespace CyveNo.Core.Domain
+{
+    public enum UserActivationTypeEnum
+    {
+        NewAccount = 1,
+        PasswordReset,
+        AccountSuspension
+    }
+}

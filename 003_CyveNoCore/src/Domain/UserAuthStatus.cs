@@ -1,0 +1,14 @@
+namespace CyveNo.Core.Domain
+{
+    public enum UserAuthStatus
+    {
+        Success = 0,
+        InvalidCredentials,
+        AccountLocked,
+        UserInactive,
+        ResetPassword,
+        InvalidMerchantCode,
+        PasswordResetActivationRequired,
+        NewAccountActivationRequired
+    }
+}

@@ -1,0 +1,56 @@
+using GalriNo.Utilities;
+using System.ComponentModel.DataAnnotations;
+
+namespace CyveNo.Core.Domain
+{
+    /// <summary>
+    /// Type of User.
+    /// </summary>
+    public enum UserType
+    {
+        /// <summary>
+        /// Merchant User - Maker
+        /// </summary>
+        [Display(Name = "Merchant Maker")]
+        MerchantUser = 1,
+
+        /// <summary>
+        /// Merchant Supervisor Checker
+        /// </summary>
+        [Display(Name = "Merchant Checker")]
+        MerchantSupervisor,
+
+        /// <summary>
+        /// Merchant Report User
+        /// </summary>
+        [Display(Name = "Merchant Report User")]
+        MerchantReportUser,
+
+        /// <summary>
+        /// Merchant Admin
+        /// </summary>
+        [Display(Name = "Merchant Admin")]
+        MerchantAdmin,
+
+        /// <summary>
+        /// Merchant Payer
+        /// </summary>
+        [Display(Name = "Merchant Payer")]
+        SelfServicePayer,
+
+        /// <summary>
+        /// Merchant Agent
+        /// </summary>
+        [Display(Name = "Merchant Agent")]
+        SelfServiceAgent,
+
+        /// <summary>
+        /// Platform Administrator
+        /// </summary>
+        [Display(Name = "Platform Admin")]
+        PlatformAdmin,
+
+        [Display(Name = "Merchant Authorizer")]
+        MerchantAuthorizer = 8
+    }
+}

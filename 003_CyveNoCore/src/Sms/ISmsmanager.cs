@@ -1,0 +1,9 @@
+using GalriNo.Utilities;
+
+namespace CyveNo.Core.Sms
+{
+    public interface ISmsmanager
+    {
+        SmsMessageClass PostSmsParameter(SmsContent smsParameter);
+    }
+}

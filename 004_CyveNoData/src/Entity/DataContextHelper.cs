@@ -1,0 +1,13 @@
+using CyveNo.Core.Models;
+
+namespace CyveNo.Data.Entity
+{
+    static class DataContextHelper
+    {
+        public static CyveNoSuiteDataContext CurrentContext
+        {
+            get { return new CyveNoSuiteDataContext(); }
+
+        }
+    }
+}

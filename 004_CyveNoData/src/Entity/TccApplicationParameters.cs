@@ -1,0 +1,9 @@
+namespace CyveNo.Data.Entity
+{
+    public class TccApplicationParameters
+    {
+        public string PayerUtin { get; set; }
+        public string MerchantCode { get; set; }
+        public int MerchantId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyveNo.Data
+{
+    public partial class PayerReturnsSpecialDisabilityItem
+    {
+        public long SpecialDisabilityItemId { get; set; }
+    }
+}
