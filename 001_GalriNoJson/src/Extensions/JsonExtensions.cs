@@ -19,9 +19,9 @@ namespace GalriNo.Json.Extensions
         /// <param name="obj">object instance</param>
         /// <param name="camelCase">驼峰</param>
         /// <param name="indented">是否以json格式缩进和添加换行</param>
-        public static string ToJsonString(this object obj, bool camelCase = true, bool indented = true)
+        public static string ToJsonString(this object obj, bool camelCase = true, bool indented = true, bool? ignoreNullValues = null)
         {
-            return ToJsonString<object>(obj, camelCase, indented);
+            return ToJsonString<object>(obj, camelCase, indented, ignoreNullValues);
         }
 
         /// <summary>
@@ -31,9 +31,11 @@ namespace GalriNo.Json.Extensions
         /// <param name="obj">object instance</param>
         /// <param name="camelCase">驼峰</param>
         /// <param name="indented">是否以json格式缩进和添加换行</param>
-        public static string ToJsonString<T>(this T obj, bool camelCase = true, bool indented = true)
+        /// <param name="ignoreNullValues">leave out null members (bool? keeps this apart from the (preserveReferences, camelCase, indented) overload)</param>
+        public static string ToJsonString<T>(this T obj, bool camelCase = true, bool indented = true, bool? ignoreNullValues = null)
         {
             var jsonSerializerSetting = new JsonSerializerSettings();
+            if (ignoreNullValues == true) jsonSerializerSetting.NullValueHandling = NullValueHandling.Ignore;
             if (camelCase)
             {
                 jsonSerializerSetting.ContractResolver = new CamelCasePropertyNamesContractResolver();
