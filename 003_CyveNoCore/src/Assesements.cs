@@ -58,6 +58,18 @@ namespace CyveNo.Core
         public int? IncomeSourceClassifyId { get; set; }
 
         public String PayerEmail { get; set; }
+
+        public DateTime AssessmentDate { get; set; }
+
+        public int AssessmentYear { get; set; }
+
+        public String PaymentReferenceNo { get; set; }
+
+        public String AssessmentNo { get; set; }
+
+        public String MDA { get; set; }
+
+        public String RevenueHeadCode { get; set; }
     }
 
 }

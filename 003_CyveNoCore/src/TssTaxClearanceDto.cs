@@ -48,5 +48,11 @@ namespace CyveNo.Core
         public String BusinessClass { get; set; }
         public String Payertype { get; set; }
         public String AgentUtin { get; set; }
+
+        /// <summary>
+        /// The merchant record and the certificate application the information was read from.
+        /// </summary>
+        public object Merchant { get; set; }
+        public object TccApplication { get; set; }
     }
 }

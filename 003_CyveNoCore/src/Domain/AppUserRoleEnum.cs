@@ -8,5 +8,16 @@ namespace CyveNo.Core.Domain
         Maker = 0,
         Checker = 1,
         Authorizer = 2,
+
+        PreApprover = Maker,
+        FAO = Maker,
+        Validation = Checker,
+        PlatformOfficer = Checker,
+        PostingOfficer = Checker,
+        Supervisor = Checker,
+        Approval = Authorizer,
+        PlatformAdmin = Authorizer,
+        Approver = Authorizer,
+        CBN = Authorizer,
     }
 }

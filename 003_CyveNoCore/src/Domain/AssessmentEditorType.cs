@@ -7,5 +7,10 @@ namespace CyveNo.Core.Domain
     {
         NumericEditor = 1,
         TextAreaEditor = 2,
+
+        NumericInput = NumericEditor,
+        TextBox = NumericEditor,
+        Text = TextAreaEditor,
+        Dropdown = TextAreaEditor,
     }
 }

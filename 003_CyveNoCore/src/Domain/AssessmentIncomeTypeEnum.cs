@@ -19,6 +19,20 @@ namespace CyveNo.Core.Domain
         LifeAssurance = 9,
         HealthInsurance = 10,
         Pension = 11,
-        HousingFund = 12
+        HousingFund = 12,
+
+        Business = BusinessIncome,
+        Employment = EmploymentIncome,
+        NonTaxable = NonTaxableIncome,
+        IncomeWithTax = IncomeWithDeduction,
+        NonTaxableIncomeWithDeductions = IncomeWithDeduction,
+        Deduction = IncomeWithDeduction,
+        Other = OtherIncome,
+        DependantRelativeExpense = DependentRelative,
+        MedicalInsurance = HealthInsurance,
+        Health = HealthInsurance,
+        PensionFund = Pension,
+        PensionScheme = Pension,
+        Housing = HousingFund
     }
 }

@@ -9,5 +9,19 @@ namespace CyveNo.Core.Domain
         Maker = 2,
         Checker = 3,
         Authorizer = 4,
+
+        Individual = SelfService,
+        Applicant = SelfService,
+        Preparer = Maker,
+        System = Maker,
+        TaxStaff = Maker,
+        TaxOfficer = Maker,
+        Validator = Checker,
+        Authorizer1 = Checker,
+        LateFiling = Checker,
+        Reviewer = Authorizer,
+        Approver = Authorizer,
+        Authorizer2 = Authorizer,
+        DormantLateFiling = Authorizer,
     }
 }

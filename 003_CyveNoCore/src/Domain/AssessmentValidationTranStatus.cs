@@ -7,6 +7,19 @@ namespace CyveNo.Core.Domain
     {
         View = 0,
         Validation = 1,
-        Approval = 2
+        Approval = 2,
+
+        ValidateAssessAssessment = Validation,
+        NewValidation = Validation,
+        AssessmentAuthorization = Validation,
+        NewReturnFiling = Validation,
+        ApprovalAssessment = Approval,
+        NewApproval = Approval,
+        Approved = Approval,
+
+        None = 3,
+        Validated = 4,
+        Assessments = 5,
+        Dispute = 6
     }
 }

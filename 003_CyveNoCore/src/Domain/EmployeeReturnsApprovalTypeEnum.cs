@@ -8,5 +8,8 @@ namespace CyveNo.Core.Domain
         AnnualReturnsValidation = 1,
       
         AnnualReturnsApproval = 2,
+
+        Validation = AnnualReturnsValidation,
+        Approval = AnnualReturnsApproval,
     }
 }

@@ -3,7 +3,6 @@
  * in: income lines with amounts, lines with tax deducted, business income, and children and
  * dependant allowances.
  */
-using GalriNo.Application.Model;
 using GalriNo.Utilities;
 using System.Collections.Generic;
 

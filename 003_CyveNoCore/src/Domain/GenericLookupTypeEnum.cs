@@ -8,5 +8,8 @@ namespace CyveNo.Core.Domain
         RelativeDependencyNature = 1,
         NatureOfDisability = 2,
         SpecialEquipment = 3,
+
+        Relationship = RelativeDependencyNature,
+        Relation = RelativeDependencyNature,
     }
 }

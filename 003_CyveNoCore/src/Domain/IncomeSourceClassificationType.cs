@@ -1,5 +1,5 @@
 /*
- * Seven income source classification kinds numbered 1 to 7. Zero matches none of them.
+ * Ten income source classification kinds numbered 1 to 10. Zero matches none of them.
  */
 namespace CyveNo.Core.Domain
 {
@@ -12,5 +12,9 @@ namespace CyveNo.Core.Domain
         NotResident = 5,
         Unemployed = 6,
         DualEmployment = 7, //Business + Employment
+        DualIncome = DualEmployment,
+        FreeLance = 8,
+        Corporate = 9,
+        LimitedLiability = 10,
     }
 }

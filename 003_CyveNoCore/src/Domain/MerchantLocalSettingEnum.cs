@@ -1,5 +1,5 @@
 /*
- * Keys 1 to 39 for site settings: service addresses, login names and passwords, certificate text
+ * Keys 1 to 78 for site settings: service addresses, login names and passwords, certificate text
  * and layout, agency and revenue codes, and approval limits. Blank lines group related keys. Each
  * key's number is fixed by its assignment, so reordering members does not change any key.
  */
@@ -63,6 +63,46 @@ namespace CyveNo.Core.Domain
         JtbValidationRequired = 37,
 
         FinacialAct2023TaxCalculatorServiceUrl = 38,
-        FinacialAct2023TaxCalculatorActualServiceUrl = 39
+        FinacialAct2023TaxCalculatorActualServiceUrl = 39,
+
+        PayerPortalBaseUrl = 40,
+        TaxPayerRegServiceUrl = 41,
+        RegistrationApiRemoteUrl = 42,
+        RegistrationExportServiceUrl = 43,
+        ExemptionServiceUrl = 44,
+        DownloadedFileUrl = 45,
+        MerchantBaseUrl = 46,
+        CyveNoSuiteApi = 47,
+        TaxCalculatorServiceUrl = 48,
+        TaxCalculatorService = 49,
+        RemoteCyveNoServiceBaseUrl = 50,
+        StateCode = 51,
+        BusinessPartnerCode = 52,
+        TccMaxApprovalCount = 53,
+        TccConfigTemplate = 54,
+        TccConfigHeader = 55,
+        TccConfigOfficeAddress = 56,
+        TccConfigCertificateType = 57,
+        TccConfigInformationText = 58,
+        TccConfigResidentStatusText = 59,
+        TccConfigRestriction = 60,
+        TccConfigBackgroundTemplateImage = 61,
+        TccInvalidationText = 62,
+        VerifyTcTinOnAssessmentValidation = 63,
+        MaximumApprovalCount = 64,
+        CyveNoAssessmentMaxApprovals = 65,
+        AssessmentFlow = 66,
+        MaximumNumberOfPostingOfficer = 67,
+        MaximumNumberOfObjectionPostingOfficer = 68,
+        CyveNoHandoverSiteUrl = 69,
+        PlotName = 70,
+        MerchantLogo = 71,
+        QrApiUrl = 72,
+        PayerRegistrationService = 73,
+        CyraliaBankTaxServiceUrl = 74,
+        TaxServiceAddress = 75,
+        GALVEFENWebsite = 76,
+        IgrRequestConfiguredApproval = 77,
+        payer_server_host = 78
     }
 }

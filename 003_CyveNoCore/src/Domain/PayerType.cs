@@ -1,5 +1,5 @@
 /*
- * Three payer kinds numbered 1 to 3, with Notax as 3.
+ * Six payer kinds numbered 1 to 6, with Notax as 3.
  */
 namespace CyveNo.Core.Domain
 {
@@ -7,6 +7,10 @@ namespace CyveNo.Core.Domain
     {
         Employed = 1,
         SelfEmployed = 2,
-        Notax = 3
+        Notax = 3,
+        Employee = Employed,
+        Self = 4,
+        Corporate = 5,
+        Individual = 6
     }
 }

@@ -7,6 +7,9 @@ namespace CyveNo.Core.Domain
     {
         Application = 1,
         Reversal = 2,
+        Demand = Application,
+        Maker = Application,
+        Checker = Reversal,
 
     }
 }

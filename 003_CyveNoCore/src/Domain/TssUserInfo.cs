@@ -18,5 +18,6 @@ namespace CyveNo.Core.Domain
 		public bool IsSelfServiceUser { get; set; }
 		public string RevenueOffice { get; set; }
 		public long RevenueOfficeId { get; set; }
+		public int SelfServiceRoleId { get; set; }
 	}
 }

@@ -4,6 +4,8 @@ namespace CyveNo.Core.Domain
     {
         NewAccount = 1,
         PasswordReset,
-        AccountSuspension
+        AccountSuspension,
+        NormalUser = NewAccount,
+        OnActivateEmail = NewAccount
     }
 }

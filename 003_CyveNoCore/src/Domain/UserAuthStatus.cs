@@ -9,6 +9,12 @@ namespace CyveNo.Core.Domain
         ResetPassword,
         InvalidMerchantCode,
         PasswordResetActivationRequired,
-        NewAccountActivationRequired
+        NewAccountActivationRequired,
+        Failed = InvalidCredentials,
+        Locked = AccountLocked,
+        Disabled = UserInactive,
+        PasswordExpired = ResetPassword,
+        PendingPasswordReset = PasswordResetActivationRequired,
+        PendingActivation = NewAccountActivationRequired
     }
 }

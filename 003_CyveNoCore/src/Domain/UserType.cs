@@ -51,6 +51,33 @@ namespace CyveNo.Core.Domain
         PlatformAdmin,
 
         [Display(Name = "Merchant Authorizer")]
-        MerchantAuthorizer = 8
+        MerchantAuthorizer = 8,
+
+        [Display(Name = "Merchant Admin")]
+        Admin = MerchantAdmin,
+        [Display(Name = "Merchant Payer")]
+        Payer = SelfServicePayer,
+        [Display(Name = "Merchant Payer")]
+        TaxPayer = SelfServicePayer,
+        [Display(Name = "Merchant Payer")]
+        Taxpayer = SelfServicePayer,
+        [Display(Name = "Merchant Agent")]
+        Agent = SelfServiceAgent,
+        [Display(Name = "Merchant Agent")]
+        TaxAgent = SelfServiceAgent,
+        [Display(Name = "Platform Admin")]
+        TssAdmin = PlatformAdmin,
+        [Display(Name = "Platform Admin")]
+        SuperAdmin = PlatformAdmin,
+        [Display(Name = "HQ Staff")]
+        HQStaff = 9,
+        [Display(Name = "Maintainer")]
+        Maintainer = 10,
+        [Display(Name = "Tax Consultant")]
+        TaxConsultant = 11,
+        [Display(Name = "CTC Manager")]
+        CTCManager = 12,
+        [Display(Name = "System Owner")]
+        SystemOwner = 13
     }
 }

@@ -22,7 +22,7 @@ namespace CyveNo.Core.Extensions
         /// <summary>
         /// A null merchant code interpolates as empty, leaving just the 32 digits.
         /// </summary>
-        public static string GenerateTaxPayerReferenceNumber( string merchantCode)
+        public static string GenerateTaxPayerReferenceNumber(this string merchantCode)
         {
             return $"{merchantCode}{Guid.NewGuid():N}";
         }

@@ -1,10 +1,13 @@
 /*
  * Sends e-mail over SMTP using host, port, SSL setting and login from MailSettingsDto. Each Send
- * builds a new SmtpClient and a MailMessage from the content's From, To, Cc, subject and
- * attachments, then sends synchronously.
+ * builds a new SmtpClient and a MailMessage from the content's From, To, Cc, subject, body and
+ * attachments, then sends synchronously. The template overload renders a Razor template file into
+ * the body first, as TssMailService does.
  */
 using System.Collections.Generic;
 using System.Net.Mail;
+using GalriNo.IO;
+using RazorEngine.Templating;
 using CyveNo.Core.Domain.Dto;
 
 namespace CyveNo.Core.Mail
@@ -26,6 +29,15 @@ namespace CyveNo.Core.Mail
             SmtpClient smtp = GetSmtpClient();
             MailMessage mailMessage = GetMailMessage(emailConent);
             smtp.Send(mailMessage);
+        }
+
+        public void Send<TEntity, TModel>(TEntity emailConent, string templateFilePath, TModel model) where TEntity : IEmailContent
+        {
+            var service = RazorEngineService.Create();
+            string content = FileHelper.GetContent(templateFilePath);
+            emailConent.Body = service.RunCompile(content, "template", typeof(TModel), model);
+
+            Send(emailConent);
         }
 
         private MailMessage GetMailMessage<TEntity>(TEntity emailContent)
@@ -50,6 +62,7 @@ namespace CyveNo.Core.Mail
             }
             //-- Subject and Body
             mailMessage.Subject = emailContent.Subject;
+            mailMessage.Body = emailContent.Body;
             // The message is marked as HTML.
             mailMessage.IsBodyHtml = true;
             //--Attachments

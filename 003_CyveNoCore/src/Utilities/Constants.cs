@@ -28,5 +28,20 @@ namespace CyveNo.Core.Utilities
                 return 120;
             }
         }
+
+        /// <summary>
+        /// Client name written on the mail log for mails the platform sends.
+        /// </summary>
+        public static string CyveNoEmail => "CyveNo";
+
+        /// <summary>
+        /// Folders (under the web root) of the mail templates and their images.
+        /// </summary>
+        public static class MailTemplateFolders
+        {
+            public static string Base => "~/EmailTemplates";
+            public static string HeaderImages => "HeaderImages";
+            public static string WatermarkPicPath => "WatermarkImages";
+        }
     }
 }

@@ -15,14 +15,10 @@ using System.Linq;
 using System.Transactions;
 using GalriNo;
 using GalriNo.Extensions;
-using GalriNo.Data.Entity.Repo;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Aspose.Cells;
 using GalriNo.IO.Extensions;
-using GalriNo.Web.Extensions;
-using GalriNo.Web.UploadFile;
-using GalriNo.Web.ViewModels;
 using CyveNo.Core.Domain.Dto;
 using CyveNo.Core.Logging;
 

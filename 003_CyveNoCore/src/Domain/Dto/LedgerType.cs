@@ -3,6 +3,8 @@ namespace CyveNo.Core.Domain.Dto
     public enum LedgerType
     {
         Assessment = 1,
-        Payment
+        Payment,
+        Debit = Assessment,
+        Credit = Payment
     }
 }

@@ -58,5 +58,33 @@ namespace CyveNo.Core.Domain.Dto
         public string JtbTin { get; set; }
         public string RegMode { get; set; }
         public bool IsActive { get; set; }
+
+        /// <summary>
+        /// The agent as an individual consultant: names, bank account, birth, residence, national
+        /// identity and practising licence, with the business registration.
+        /// </summary>
+        public string TaxAgentName { get; set; }
+        public string TaxAgentAccountNumber { get; set; }
+        public string TaxAgentBankCode { get; set; }
+        public string TaxAgentCourtesyTitle { get; set; }
+        public string TaxAgentLastName { get; set; }
+        public string TaxAgentFirstName { get; set; }
+        public string TaxAgentOtherNames { get; set; }
+        public int? TaxAgentGenderID { get; set; }
+        public DateTime? TaxAgentDateofBirth { get; set; }
+        public string TaxAgentEmail { get; set; }
+        public string TaxAgentPhoneNo { get; set; }
+        public string TaxAgentResidentialAddress { get; set; }
+        public int? TaxAgentResidentialCityID { get; set; }
+        public int? TaxAgentResidentialLGAID { get; set; }
+        public int? TaxAgentResidentialStateID { get; set; }
+        public string TaxAgentJTB_TIN { get; set; }
+        public string TaxAgentNationalIdentityNumber { get; set; }
+        public string TaxAgentLicenceNo { get; set; }
+        public DateTime? LicenceIssueDate { get; set; }
+        public DateTime? LicenceExpirtyDate { get; set; }
+        public string BusinessRegistrationNo { get; set; }
+        public DateTime? BusinessRegistrationDate { get; set; }
+        public string BusinessType { get; set; }
     }
 }

@@ -58,6 +58,16 @@ namespace CyveNo.Core.Domain.Dto
 		public string ReceiptNo { get; set; }
 		public string TaxAgentName { get; set; }
 		public string TaxAgentReferenceNumber { get; set; }
+		public string Id { get; set; }
+		public string PayerUtin { get; set; }
+		public string TaxPayerReferenceNo { get; set; }
+		public string TaxAgentPayerId { get; set; }
+		public string TaxAgentUtin { get; set; }
+		public string Description { get; set; }
+		public string AssessmentNumber { get; set; }
+		public DateTime? IssueDate { get; set; }
+		public string Payer { get; set; }
+		public string ProxyRefId { get; set; }
 		public string ItemKey
 		{
 			get

@@ -14,5 +14,14 @@ namespace CyveNo.Core.Domain.Dto
         public string ReceiptNo { get; set; }
         public Guid TransactionId { get; set; }
         public string TccNo { get; set; }
+        public string Id { get; set; }
+        public string PayerName { get; set; }
+        public string PayerUtin { get; set; }
+        public string TaxPayerReferenceNo { get; set; }
+        public string TaxAgentPayerId { get; set; }
+        public string TaxAgentUtin { get; set; }
+        public string TaxAgentName { get; set; }
+        public int? TaxYear { get; set; }
+        public string Description { get; set; }
     }
 }

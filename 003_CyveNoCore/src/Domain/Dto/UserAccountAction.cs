@@ -4,6 +4,7 @@ namespace CyveNo.Core.Domain.Dto
     {
         Activate = 1,
         Deactivate,
-        AccountUnlock
+        AccountUnlock,
+        Unlock = AccountUnlock
     }
 }

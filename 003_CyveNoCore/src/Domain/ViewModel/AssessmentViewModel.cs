@@ -52,6 +52,8 @@ namespace CyveNo.Core.Domain.ViewModel
 		public AssessmentValidationTranStatus TransType { get; set; }
 
 		public string BusinessName { get; set; }
+		public string OrganisationName { get; set; }
+		public string OfficeName { get; set; }
 
 		public bool IsTaxPaid => Math.Round(NetPayable.Value) >= 0;
 
