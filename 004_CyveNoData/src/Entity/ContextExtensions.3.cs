@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.SqlClient;
 using System.Data.Entity;
-using CyveNo.Core.Dto;
 using CyveNo.Core.Domain;
 using GalriNo.Modulus;
 using GalriNo.Domain;
 using GalriNo.Extensions;
-using GalriNo.Core.Helpers;
 using Microsoft.SqlServer.Server;
 using CyveNo.Core.Logging;
 

@@ -5,19 +5,13 @@ using System.Web;
 using System.Linq.Expressions;
 using GalriNo.Domain;
 using GalriNo.Extensions;
-using GalriNo.Filters;
-using GalriNo.Security;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
-using CyveNo.Core.Enum;
-using CyveNo.Core.Extension;
 using Z.EntityFramework.Plus;
 using System.Data.SqlClient;
 using System.Data;
 using System.Data.Entity;
-using GalriNo.Utils;
 using CyveNo.Core.Extensions;
-using CyveNo.Core.Helpers;
 
 namespace CyveNo.Data.Entity
 {

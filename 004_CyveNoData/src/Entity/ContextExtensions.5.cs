@@ -3,11 +3,8 @@ using System.Data.Entity;
 using System.Linq;
 using GalriNo.Collections.Extensions;
 using GalriNo.Utilities;
-using CyveNo.Core.CoreContracts;
 using CyveNo.Core.Domain;
-using CyveNo.Core.Domain.Enum;
 using CyveNo.Core.Domain.Dto;
-using CyveNo.Core.Domain.ReportFilter;
 
 namespace CyveNo.Data.Entity
 {

@@ -4,7 +4,7 @@ using CyveNo.Core.Domain.Dto;
 
 namespace CyveNo.Data.Entity
 {
-    public static class ContextExtensions
+    public static partial class ContextExtensions
     {
         public static IQueryable<TccApprovalDto> MapToApprovalDto(
             this IQueryable<TaxCertificate> taxCertificates, string merchantCode, TccApprovalTypeEnum approvalType = TccApprovalTypeEnum.Demand)

@@ -3,7 +3,6 @@ using GalriNo.Utilities;
 using CyveNo.Core;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
-using CyveNo.Core.Properties;
 using CyveNo.Core.Security;
 using System;
 using System.Collections.Generic;

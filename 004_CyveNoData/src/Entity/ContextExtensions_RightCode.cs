@@ -4,7 +4,6 @@ using System.Linq;
 using CyveNo.Core.Domain.Dto;
 using CyveNo.Core.Domain;
 using GalriNo.Utilities;
-using GalriNo.Validation;
 using GalriNo.Extensions;
 using System.Data.Entity;
 using System.Linq.Expressions;

@@ -1,4 +1,3 @@
-using CyveNo.Core.Models;
 
 namespace CyveNo.Data.Entity
 {

@@ -15,7 +15,7 @@ using GalriNo.Utilities;
 using CyveNo.Core;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
-using CyveNo.Core.Domain.MailTemplates;
+using CyveNo.Core.Utilities;
 using CyveNo.Core.Domain.ViewModel;
 using CyveNo.Core.Logging;
 

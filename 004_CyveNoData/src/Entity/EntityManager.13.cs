@@ -9,12 +9,9 @@ using GalriNo.EntityFramework.Extensions;
 using GalriNo.Extensions;
 using GalriNo.Json.Extensions;
 using GalriNo.Utilities;
-using GalriNo.Web.Api.Configuration;
 using CyveNo.Core;
-using CyveNo.Core.Configuration;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
-using CyveNo.Core.Http.Web.Api.Core;
 using CyveNo.Core.Logging;
 using CyveNo.Core.Sms;
 

@@ -12,7 +12,6 @@ using GalriNo.Collections.Extensions;
 using GalriNo.Domain;
 using GalriNo.EntityFramework.Extensions;
 using GalriNo.Extensions;
-using GalriNo.Extensions.LinqKit;
 using GalriNo.Json.Extensions;
 using GalriNo.Utilities;
 using System.Net.Http.Headers;

@@ -4,7 +4,6 @@ using GalriNo.EntityFramework.Extensions;
 using GalriNo.Extensions;
 using GalriNo.Json.Extensions;
 using GalriNo.Utilities;
-using GalriNo.Web.Api;
 using System;
 using System.Collections.Generic;
 using System.Data;

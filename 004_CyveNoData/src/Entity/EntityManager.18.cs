@@ -17,12 +17,8 @@ namespace CyveNo.Data.Entity
     using CyveNo.Core.Domain.Dto;
     using CyveNo.Core.Logging;
 
-    public class EntityManager : DisposableObject
+    public partial class EntityManager : DisposableObject
     {
-        private readonly string _merchantCode;
-        private readonly CyveNoSuiteDataContext _context;
-        private Merchant _merchant;
-
         public CyveNoResponse PostAssessmentObjectionValidateDetails(AssessmentObjecttionDetailsApprovalDto input,
             ServiceUserInfo userInfo)
         {

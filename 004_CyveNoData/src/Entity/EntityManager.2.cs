@@ -15,12 +15,8 @@ using CyveNo.Core.Logging;
 
 namespace CyveNo.Data.Entity
 {
-    public class EntityManager : DisposableObject
+    public partial class EntityManager : DisposableObject
     {
-        private readonly CyveNoSuiteDataContext _context;
-
-        private Merchant _merchant;
-
         public CyveNoResponse<long> InsertAnnualReturnsSelfServiceTemp(List<AnnualReturnsSelfServiceTempDto> annualReturns,
             string taxAgentReferenceNumber, int period, string user, string regMode)
         {

@@ -5,11 +5,9 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Transactions;
 using GalriNo;
-using GalriNo.Data.Entity;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
 using System.Data.Entity;
-using CyveNo.Core.Domain.Enum;
 using CyveNo.Core.Domain.ViewModel;
 
 namespace CyveNo.Data.Entity

@@ -1,10 +1,6 @@
 using GalriNo;
-using GalriNo.Data;
-using GalriNo.EntityFramework.DataManager;
-using GalriNo.EntityFramework.UnitOfWork;
 using GalriNo.Extensions;
 using Newtonsoft.Json;
-using GalriNo.Web.Api;
 using Z.EntityFramework.Plus;
 
 using System;
@@ -14,7 +10,6 @@ using System.Linq;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.ViewModel;
 using GalriNo.Domain;
-using CyveNo.Core.Domain.Rates;
 using System.Data.Entity.Core.Objects;
 using System.Transactions;
 

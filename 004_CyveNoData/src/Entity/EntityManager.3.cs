@@ -1,4 +1,3 @@
-using EntityFramework.Filters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +5,7 @@ using System.Data.Entity;
 using GalriNo.Web;
 using System.Data.Entity.Infrastructure;
 using GalriNo.Extensions;
-using GalriNo.EntityFramework.Extensions.Exceptions;
+using GalriNo.EntityFramework.Extensions;
 using CyveNo.Core.Domain;
 using GalriNo.Utilities;
 using Newtonsoft.Json;
@@ -15,7 +14,6 @@ using CyveNo.Core.Logging;
 using GalriNo.Json.Extensions;
 using Z.EntityFramework.Plus;
 using GalriNo.Domain;
-using GalriNo.Security;
 
 namespace CyveNo.Data.Entity
 {

@@ -1,10 +1,8 @@
 using GalriNo;
 using GalriNo.Domain;
 using GalriNo.EntityFramework.Extensions;
-using GalriNo.EntityFramework.Extensions.Result;
 using GalriNo.Exceptions;
 using GalriNo.Extensions;
-using GalriNo.FileIO;
 using GalriNo.Json.Extensions;
 using GalriNo.Utilities;
 using Newtonsoft.Json;
@@ -17,7 +15,6 @@ using CyveNo.Core;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Extensions;
 using CyveNo.Core.Logging;
-using CyveNo.Data.Entity.CustomEntity;
 
 namespace CyveNo.Data.Entity
 {

@@ -11,7 +11,6 @@ using GalriNo.Json.Extensions;
 using Newtonsoft.Json;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Logging;
-using CyveNo.Data.Misc;
 
 namespace CyveNo.Data.Entity {
     public partial class EntityManager : DisposableObject {

@@ -6,7 +6,6 @@ using GalriNo;
 using GalriNo.Domain;
 using GalriNo.Extensions;
 using GalriNo.Utilities;
-using GalriNo.Web.Api.Code;
 using Newtonsoft.Json;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Logging;

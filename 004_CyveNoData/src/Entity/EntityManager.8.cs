@@ -1,9 +1,7 @@
 using GalriNo.EntityFramework.Extensions;
 using GalriNo.Extensions;
 using GalriNo.Json.Extensions;
-using GalriNo.Linq.Enumerable;
 using GalriNo.Linq.Extensions;
-using GalriNo.Linq.Security;
 using GalriNo.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,9 @@
 namespace CyveNo.Data.Entity
 {
     using GalriNo.EntityFramework.Extensions;
-    using GalriNo.EntityFramework.Logging;
     using GalriNo.Extensions;
     using GalriNo.Json.Extensions;
     using GalriNo.WebApi.Clients;
-    using Services;
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -18,8 +16,6 @@ namespace CyveNo.Data.Entity
     using CyveNo.Core.Domain.ViewModel;
     using CyveNo.Core.Logging;
     using CyveNo.Core.Utilities;
-    using DataExtensions = Extensions.DataExtensions;
-    using static Extensions.DataExtensions;
 
     public partial class EntityManager : GalriNo.DisposableObject
     {

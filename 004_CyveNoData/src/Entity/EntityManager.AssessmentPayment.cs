@@ -17,8 +17,6 @@ using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.ViewModel;
 using Z.EntityFramework.Plus;
 using System.Data.Entity.Validation;
-using CyveNo.Utilities.Extensions;
-using Microsoft.Ajax.Utilities;
 using CyveNo.Core.Extensions;
 
 namespace CyveNo.Data.Entity
@@ -184,7 +182,7 @@ namespace CyveNo.Data.Entity
                 .Select(g => new
                 {
                     PeriodID = g.Key,
-                    TotalIncome = g.Sum(x => x.GrossIncome) ?? 0
+                    TotalIncome = g.Sum(x => (decimal?)x.GrossIncome) ?? 0
                 })
                 .ToDictionary(x => x.PeriodID, x => x.TotalIncome);
 

@@ -4,8 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using GalriNo.EntityFramework.Extensions;
 using GalriNo.Extensions;
-using GalriNo.Extensions.Linq;
-using GalriNo.Extensions.ToList;
 using GalriNo.Json.Extensions;
 using GalriNo.Utilities;
 using Newtonsoft.Json;

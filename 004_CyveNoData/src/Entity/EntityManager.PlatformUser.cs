@@ -4,7 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using CyveNo.Core.Domain;
-using CyveNo.Core.Domain.Identity;
 
 namespace CyveNo.Data.Entity
 {

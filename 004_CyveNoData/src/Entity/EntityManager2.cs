@@ -1,4 +1,3 @@
-using IQTaxService.Data;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -11,10 +10,8 @@ using GalriNo.Json.Extensions;
 using GalriNo.Utilities;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
-using CyveNo.Core.Domain.Service.CRA;
 using CyveNo.Core.Domain.ViewModel;
 using CyveNo.Core.Logging;
-using CyveNo.Data.EntityCore;
 using Extensions = GalriNo.EntityFramework.Extensions;
 
 namespace CyveNo.Data.Entity

@@ -1,5 +1,4 @@
 using GalriNo.Extensions;
-using GalriNo.Web.Api;
 using System.Collections.Generic;
 using System.Net.Http;
 using CyveNo.Core;

@@ -1,0 +1,7 @@
+namespace CyveNo.Data
+{
+    public partial class Merchant
+    {
+        public string Code => MerchantCode;
+    }
+}
