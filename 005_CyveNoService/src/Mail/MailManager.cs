@@ -11,7 +11,7 @@ using CyveNo.Service.Mail.Models;
 
 namespace CyveNo.Service.Mail
 {
-    public class MailManager: CyveNoServiceBase
+    public partial class MailManager: CyveNoServiceBase
     {
         private readonly TssServerDto _tssServerDto;
         private readonly MailSettingsDto _mailSettings;

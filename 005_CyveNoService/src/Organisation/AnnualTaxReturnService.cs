@@ -23,7 +23,6 @@ using CyveNo.Data;
 using CyveNo.Data.Entity;
 using CyveNo.Service.Extensions;
 using CyveNo.Service.Mail;
-using CyveNo.Service.Mail.Factories;
 using CyveNo.Service.Mail.Models;
 using CyveNo.Service.Organisation.Dto;
 
