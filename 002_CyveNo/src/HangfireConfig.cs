@@ -1,6 +1,6 @@
 using Hangfire;
 using Hangfire.Dashboard;
-using Hangfire.SqlServer;
+using Microsoft.Owin.Extensions;
 using GalriNo.Configuration;
 using Owin;
 using CyveNo.Service.Assessments;
@@ -22,9 +22,10 @@ namespace CyveNo
             }
             };
 
-            GlobalConfiguration.Configuration.UseSqlServerStorage("DefaultConnectionString");
+            GlobalConfiguration.Configuration.UseInMemoryStorage();
 
             app.UseHangfireDashboard("/jobs", options);
+            app.UseStageMarker(PipelineStage.Authenticate);
 
             app.UseHangfireServer();
         }

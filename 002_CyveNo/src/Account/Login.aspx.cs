@@ -1,7 +1,6 @@
 using System;
 using CyveNo.Core;
 using CyveNo.Core.Domain;
-using CyveNo.Setting;
 using CyveNo.Web;
 using CyveNo.Web.Utilities;
 

@@ -3,7 +3,6 @@ using GalriNo.Extensions;
 using CyveNo.Core.Domain;
 using CyveNo.Utils;
 using CyveNo.Web;
-using GalriNo.Web.WebForms.AppSettings;
 
 namespace CyveNo.Assessments
 {

@@ -3,10 +3,8 @@ using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using CyveNo.Core.Domain;
-using CyveNo.Core.Manager;
 using CyveNo.Utils;
 using CyveNo.Web;
-using GalriNo.Web.WebForms.AppSettings;
 using GalriNo.Extensions;
 
 namespace CyveNo.Assessments

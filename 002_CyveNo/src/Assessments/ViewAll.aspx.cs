@@ -3,12 +3,10 @@ using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using CyveNo.Core.Domain;
-using CyveNo.Core.Manager;
 using CyveNo.Utils;
 using CyveNo.Web;
 
 using GalriNo.Extensions;
-using GalriNo.Web.WebForms.AppSettings;
 
 namespace CyveNo.Assessments
 {

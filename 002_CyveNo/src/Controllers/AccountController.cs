@@ -1,6 +1,5 @@
 using DevExtreme.AspNet.Data;
 using Hangfire;
-using GalriNo.Core.Infrastructure.Domain.Entities;
 using GalriNo.Utilities;
 using GalriNo.WebApi.Extensions;
 using System.Collections.Generic;

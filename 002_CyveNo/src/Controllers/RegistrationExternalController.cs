@@ -6,8 +6,6 @@ using System.Net.Http;
 using System.Web.Http;
 using System.Web.Http.Cors;
 using System.Web.Http.Results;
-using CyveNo.Core.Helpers;
-using CyveNo.Core.IService.Registration;
 using CyveNo.Models;
 
 namespace CyveNo.Controllers

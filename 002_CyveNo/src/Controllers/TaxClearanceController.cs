@@ -21,14 +21,12 @@ using CyveNo.Extensions;
 using CyveNo.Core;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
-using CyveNo.Core.Domain.Entity;
 using CyveNo.Core.Domain.ViewModel;
 using CyveNo.Core.Logging;
 using CyveNo.Core.Utilities;
 using CyveNo.Models;
 using CyveNo.Service.Assessments;
 using CyveNo.Service.Tcc;
-using CyveNo.Implementation;
 
 namespace CyveNo.Controllers
 {
@@ -778,7 +776,7 @@ namespace CyveNo.Controllers
                 var decryptedApplicationId = AppWebExtension.Base64UrlDecode(SessionNullChecker.ObjectToString(applicationId));
             }
 
-            return Ok(new d<string>($"PDF saved to "));
+            return Ok<string>($"PDF saved to ");
         }
 
         [EnableCors(origins: "*", headers: "*", methods: "*")]

@@ -1,15 +1,11 @@
 using System;
 using System.Web.UI;
-using GalriNo.Web.Authentication;
-using GalriNo.Web.Manager;
 using MiWebHelper = GalriNo.Web.Utilities.MiWebHelper;
-using MiQueryHelper = GalriNo.Extensions.QueryHelper;
 using Westwind.Web;
 using System.Net.Http;
 using GalriNo.Domain;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
-using Westwind.Web.WebServices;
 
 namespace CyveNo.Error
 {

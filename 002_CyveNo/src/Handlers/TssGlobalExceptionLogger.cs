@@ -1,11 +1,8 @@
 using System;
 using System.Web;
 using GalriNo.Web.Configuration;
-using GalriNo.Web.StringResources;
 using GalriNo.WebApi.ExceptionHandling;
-using CyveNo.Core.Configuration;
 using CyveNo.Core.Logging;
-using CyveNo.Data.StringResources;
 
 namespace CyveNo.Handlers
 {

@@ -4,7 +4,7 @@ using CyveNo.Core;
 using CyveNo.Core.Domain;
 using CyveNo.Utils;
 using CyveNo.Web;
-using static Global.Configs;
+using static CyveNo.Global.Configs;
 
 namespace CyveNo.Registration
 {

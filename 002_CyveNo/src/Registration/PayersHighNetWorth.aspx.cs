@@ -5,7 +5,7 @@ using CyveNo.Core.Domain;
 using CyveNo.Utils;
 using CyveNo.Web;
 using System.Collections.Generic;
-using static Global.Configs;
+using static CyveNo.Global.Configs;
 
 namespace CyveNo.Registration
 {

@@ -18,7 +18,7 @@ using CyveNo.Core.Logging;
 using CyveNo.Service;
 using CyveNo.Utils;
 using CyveNo.Web;
-using static Global.Configs;
+using static CyveNo.Global.Configs;
 using GalriNo.WebApi.Clients;
 
 namespace CyveNo.Registration

@@ -6,7 +6,7 @@ using GalriNo.Web.Utilities;
 using CyveNo.Core;
 using CyveNo.Core.Logging;
 using CyveNo.Utils;
-using static Global.Configs;
+using static CyveNo.Global.Configs;
 
 namespace CyveNo.Registration
 {

@@ -1,10 +1,8 @@
 using System;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Logging;
-using CyveNo.Core.Manager;
 using CyveNo.Utils;
 using CyveNo.Web;
-using GalriNo.Web.WebForms.AppSettings;
 using GalriNo.Extensions;
 
 namespace CyveNo.Assessments.Objection

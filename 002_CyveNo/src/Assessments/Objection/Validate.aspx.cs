@@ -1,7 +1,7 @@
 using System;
 using GalriNo.Extensions;
 using CyveNo.Web;
-using GalriNo.Web.WebForms.AppSettings;
+using CyveNo.Utils;
 
 using Core = CyveNo.Core;
 

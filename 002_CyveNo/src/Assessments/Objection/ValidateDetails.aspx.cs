@@ -3,10 +3,8 @@ using System.Web.UI.WebControls;
 using CyveNo.Core.Domain;
 using CyveNo.Utils;
 using CyveNo.Web;
-using GalriNo.Web.WebForms.AppSettings;
 
 using Core = CyveNo.Core;
-using CyveNo.Web.DevX;
 using GalriNo.Extensions;
 using GalriNo.Web.Utilities;
 

@@ -10,7 +10,6 @@ using GalriNo.Domain;
 using GalriNo.Extensions;
 using GalriNo.IO.Extensions;
 using GalriNo.Utilities;
-using GalriNo.Utilities.Extensions;
 using GalriNo.Web.Configuration;
 using CyveNo.Core;
 using CyveNo.Core.Domain;

@@ -1,6 +1,7 @@
 using Hangfire;
 using GalriNo.Domain;
 using GalriNo.Extensions;
+using GalriNo.Web.Configuration;
 using GalriNo.IO.Extensions;
 using GalriNo.Utilities;
 using System;
