@@ -1,4 +1,4 @@
-<%@ Page Title="Registration Confirmation" Language="C#" AutoEventWireup="true" CodeBehind="RegistrationConfirmation.aspx.cs" Inherits="CyveNo.Registration.Confirmation" %>
+<%@ Page Title="Registration Confirmation" Language="C#" AutoEventWireup="true" CodeBehind="Confirmation.aspx.cs" Inherits="CyveNo.Registration.Confirmation" %>
 <!DOCTYPE html>
 <html lang="en">
 <head runat="server">
