@@ -11,7 +11,6 @@ using System.Reflection;
 using CyveNo.Core.Domain;
 using CyveNo.Core.Domain.Dto;
 using CyveNo.Core.Logging;
-using TaskStatus = CyveNo.Core.Domain.TaskStatus;
 using CyveNo.Core.Sms;
 
 namespace CyveNo.Data.Entity

@@ -10,7 +10,7 @@ namespace CyveNo.Data.Entity
     /// <summary>
     /// A static extension class for all data related entities
     /// </summary>
-    public static class DataExtensions
+    public static partial class DataExtensions
     {
         /// <summary>
         /// Maps the database entity taxPayers Collection to a Collection of TaxPayerViewModel

@@ -398,7 +398,7 @@ namespace CyveNo.Data.Entity
                 responseData = new ResponseData<TaxCertificateDto>
                 {
                     ProxyRefId = TccMapping.TaxAgentUtin,
-                    Status = "200",
+                    StatusCode = "200",
                     Message = "TCC Found and Validated",
                     Data = TccMapping
                 };
@@ -407,7 +407,7 @@ namespace CyveNo.Data.Entity
             {
                 responseData = new ResponseData<TaxCertificateDto>
                 {
-                    Status = "404",
+                    StatusCode = "404",
                     Message = "TCC not found or Invalid!",
                     Data = TccMapping
                 };
@@ -477,7 +477,7 @@ namespace CyveNo.Data.Entity
                 responseData = new ResponseData<List<TaxCertificateDto>>
                 {
                     ProxyRefId = list.Count > 0 ? list.FirstOrDefault().ProxyRefId : taxAgentUtin,
-                    Status = "200",
+                    StatusCode = "200",
                     Message = "TCC Information list Found and Validated",
                     Data = list
                 };
@@ -486,7 +486,7 @@ namespace CyveNo.Data.Entity
             {
                 responseData = new ResponseData<List<TaxCertificateDto>>
                 {
-                    Status = "404",
+                    StatusCode = "404",
                     Message = "TCC not found or Invalid!",
                     Data = list
                 };
@@ -559,7 +559,7 @@ namespace CyveNo.Data.Entity
                 responseData = new ResponseData<List<TaxCertificateDto>>
                 {
                     ProxyRefId = list.Count > 0 ? list.FirstOrDefault().ProxyRefId : taxAgentUtin,
-                    Status = "200",
+                    StatusCode = "200",
                     Message = "TCC Information list Found and Validated",
                     Data = list
                 };
@@ -568,7 +568,7 @@ namespace CyveNo.Data.Entity
             {
                 responseData = new ResponseData<List<TaxCertificateDto>>
                 {
-                    Status = "404",
+                    StatusCode = "404",
                     Message = "TCC not found or Invalid!",
                     Data = list
                 };

@@ -18,6 +18,7 @@ using System.Net.Http.Headers;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.Net.Http.Formatting;
+using TaxPayerClassifyEnum = CyveNo.Core.Domain.IncomeSourceClassificationType;
 namespace CyveNo.Data.Entity
 {
     public partial class EntityManager : DisposableObject

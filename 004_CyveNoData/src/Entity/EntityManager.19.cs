@@ -21,6 +21,7 @@ namespace CyveNo.Data.Entity
     using Newtonsoft.Json;
     using System.Net.Http;
     using System.Threading.Tasks;    
+    using JtbPayerResponseData = CyveNo.Core.Domain.Dto.PayerData;
     
     public partial class EntityManager : DisposableObject
     {
