@@ -641,7 +641,7 @@ namespace CyveNo.Controllers
             var payerRefNumber = Request.GetHeaderValue<string>("Payer-Ref-Number");
             var taxYear = Request.GetHeaderValue<string>("Tax-Year");
 
-            var assessmentData = _entityManager.ValidAssessments(payerRefNumber, taxYear: taxYear);
+            var assessmentData = _entityManager.ValidAssessments(payerRefNumber, fiscalPeriod: taxYear);
 
             return Ok(assessmentData);
         }

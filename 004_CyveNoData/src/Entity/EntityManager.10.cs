@@ -332,7 +332,7 @@ namespace CyveNo.Data.Entity
         public async Task<List<TccInfo>> GetTccDetailsByTccNoAsyn(string tccNo)
         {
             //get from database
-            var query = _context.TaxCertificates.Where(x => x.CertificateNo.ToLower() == tccNo.Trim().ToLower());
+            var query = _context.TaxCertificates.Where(x => x.TccNo.ToLower() == tccNo.Trim().ToLower());
 
             if (_merchant.Code != "SFIRS")
             {
@@ -346,16 +346,16 @@ namespace CyveNo.Data.Entity
             {
                 new TccInfo
                 {
-                    Id = taxCert?.TaxCertificateId.ToString(),
-                    TccNo = taxCert?.CertificateNo,
-                    PayerName = taxCert?.PayerName,
-                    PayerUtin = taxCert?.PayerUtin,
+                    Id = taxCert?.TccId.ToString(),
+                    TccNo = taxCert?.TccNo,
+                    PayerName = taxCert?.TaxPayer.PayerName,
+                    PayerUtin = taxCert?.Utin,
                     TaxPayerReferenceNo = taxCert?.TaxPayerReferenceNumber,
                     TaxAgentPayerId = taxCert?.TaxPayerReferenceNumber,
-                    TaxAgentUtin = taxCert?.TaxAgentUtin,
-                    TaxAgentName = taxCert?.TaxAgentName,
-                    TaxYear = taxCert?.TaxAssessmentYear,
-                    Description = taxCert?.Description
+                    TaxAgentUtin = taxCert?.TaxPayer.TaxAgent?.TaxAgentUtin,
+                    TaxAgentName = taxCert?.TaxPayer.TaxAgent?.TaxAgentName,
+                    TaxYear = taxCert?.TaxYear,
+                    Description = taxCert?.IncomeSource
                 }
             };
             return TccMapping;
@@ -364,8 +364,8 @@ namespace CyveNo.Data.Entity
         public async Task<ResponseData<TaxCertificateDto>> VerifyTccDetailsByTccNoAsynAsync(string tccNo)
         {
             //get from database
-            var query = _context.TaxCertificates.Include(x => x.TaxPayer).Include(x => x.TaxPayer).Include(x => x.Assessment)
-                                                .Where(x => x.CertificateNo.ToLower() == tccNo.Trim().ToLower());
+            var query = _context.TaxCertificates.Include(x => x.TaxPayer).Include(x => x.TaxPayer).Include(x => x.TaxPayer.TaxAgent)
+                                                .Where(x => x.TccNo.ToLower() == tccNo.Trim().ToLower());
 
             if (_merchant.Code != "SFIRS")
             {
@@ -377,17 +377,17 @@ namespace CyveNo.Data.Entity
 
             var TccMapping = taxCert == null ? null : new TaxCertificateDto
             {
-                Id = taxCert.TaxCertificateId.ToString(),
-                TccNo = taxCert.CertificateNo,
-                PayerName = taxCert.PayerName,
-                PayerUtin = taxCert.PayerUtin,
+                Id = taxCert.TccId.ToString(),
+                TccNo = taxCert.TccNo,
+                PayerName = taxCert.TaxPayer.PayerName,
+                PayerUtin = taxCert.Utin,
                 TaxPayerReferenceNo = taxCert.TaxPayerReferenceNumber,
                 TaxAgentPayerId = taxCert.TaxPayerReferenceNumber,
-                TaxAgentUtin = taxCert.TaxAgentUtin,
-                TaxAgentName = taxCert.TaxAgentName,
-                TaxYear = taxCert.TaxAssessmentYear,
-                Description = taxCert.Description,
-                AssessmentNumber = taxCert.Assessment.AssessmentNo,
+                TaxAgentUtin = taxCert.TaxPayer.TaxAgent?.TaxAgentUtin,
+                TaxAgentName = taxCert.TaxPayer.TaxAgent?.TaxAgentName,
+                TaxYear = taxCert.TaxYear,
+                Description = taxCert.IncomeSource,
+                AssessmentNumber = _context.Assessments.Where(a => a.TaxPayerReferenceNumber == taxCert.TaxPayerReferenceNumber && a.PeriodID == taxCert.PeriodID && a.IsValid).Select(a => a.AssessmentNo).FirstOrDefault(),
                 IssueDate = taxCert.CreatedDate,
                 ExpiryDate = taxCert.CreatedDate.AddYears(1),
                 Payer = $"{taxCert.TaxPayer.TaxPayerName} ({taxCert.TaxPayer.PayerUtin})",
@@ -419,7 +419,7 @@ namespace CyveNo.Data.Entity
         public async Task<ResponseData<List<TaxCertificateDto>>> DisplayTccHistoryAsyn(string taxAgentUtin, string payerType, string taxYear = null)
         {
             //get from database
-            var query = _context.TaxCertificates.Where(x => x.IsValidated == true).AsQueryable();
+            var query = _context.TaxCertificates.Where(x => x.IsApproved == true).AsQueryable();
 
             if (_merchant.Code != "SFIRS")
             {
@@ -431,16 +431,16 @@ namespace CyveNo.Data.Entity
             {
 
                 if (taxYear != null)
-                    query = query.Where(x => x.PayerUtin == taxAgentUtin && x.TaxAssessmentYear == taxYear).AsQueryable();
+                    query = query.Where(x => x.Utin == taxAgentUtin && x.TaxYear.ToString() == taxYear).AsQueryable();
                 else
-                    query = query.Where(x => x.PayerUtin == taxAgentUtin).AsQueryable();
+                    query = query.Where(x => x.Utin == taxAgentUtin).AsQueryable();
             }
             else
             {
                 if (taxYear != null)
-                    query = query.Where(x => x.TaxAgentUtin == taxAgentUtin && x.TaxAssessmentYear == taxYear).AsQueryable();
+                    query = query.Where(x => x.TaxPayer.TaxAgent.TaxAgentUtin == taxAgentUtin && x.TaxYear.ToString() == taxYear).AsQueryable();
                 else
-                    query = query.Where(x => x.TaxAgentUtin == taxAgentUtin).AsQueryable();
+                    query = query.Where(x => x.TaxPayer.TaxAgent.TaxAgentUtin == taxAgentUtin).AsQueryable();
             }
 
 
@@ -455,16 +455,16 @@ namespace CyveNo.Data.Entity
             {
                 TaxCertificateDto TccMapping = new TaxCertificateDto
                 {
-                    Id = taxCert.TaxCertificateId.ToString(),
-                    TccNo = taxCert.CertificateNo,
-                    PayerName = taxCert.PayerName,
-                    PayerUtin = taxCert.PayerUtin,
+                    Id = taxCert.TccId.ToString(),
+                    TccNo = taxCert.TccNo,
+                    PayerName = taxCert.TaxPayer.PayerName,
+                    PayerUtin = taxCert.Utin,
                     TaxPayerReferenceNo = taxCert.TaxPayerReferenceNumber,
                     TaxAgentPayerId = taxCert.TaxPayerReferenceNumber,
-                    TaxAgentUtin = taxCert.TaxAgentUtin,
-                    TaxAgentName = taxCert.TaxAgentName,
-                    TaxYear = taxCert.TaxAssessmentYear,
-                    Description = taxCert.Description
+                    TaxAgentUtin = taxCert.TaxPayer.TaxAgent?.TaxAgentUtin,
+                    TaxAgentName = taxCert.TaxPayer.TaxAgent?.TaxAgentName,
+                    TaxYear = taxCert.TaxYear,
+                    Description = taxCert.IncomeSource
                 };
 
                 list.Add(TccMapping);
@@ -497,7 +497,7 @@ namespace CyveNo.Data.Entity
         public async Task<ResponseData<List<TaxCertificateDto>>> GetDisplayTccHistoryAsyn(string taxAgentUtin, string payerType, string taxYear = null)
         {
             //get from database
-            var query = _context.TaxCertificates.Include(x => x.TaxPayer).Include(x => x.TaxPayer).Include(x => x.Assessment)
+            var query = _context.TaxCertificates.Include(x => x.TaxPayer).Include(x => x.TaxPayer).Include(x => x.TaxPayer.TaxAgent)
                                                 .AsQueryable();
 
             if (_merchant.Code != "SFIRS")
@@ -510,16 +510,16 @@ namespace CyveNo.Data.Entity
             {
 
                 if (taxYear != null)
-                    query = query.Where(x => x.PayerUtin == taxAgentUtin && x.TaxAssessmentYear == taxYear).AsQueryable();
+                    query = query.Where(x => x.Utin == taxAgentUtin && x.TaxYear.ToString() == taxYear).AsQueryable();
                 else
-                    query = query.Where(x => x.PayerUtin == taxAgentUtin).AsQueryable();
+                    query = query.Where(x => x.Utin == taxAgentUtin).AsQueryable();
             }
             else
             {
                 if (taxYear != null)
-                    query = query.Where(x => x.TaxAgentUtin == taxAgentUtin && x.TaxAssessmentYear == taxYear).AsQueryable();
+                    query = query.Where(x => x.TaxPayer.TaxAgent.TaxAgentUtin == taxAgentUtin && x.TaxYear.ToString() == taxYear).AsQueryable();
                 else
-                    query = query.Where(x => x.TaxAgentUtin == taxAgentUtin).AsQueryable();
+                    query = query.Where(x => x.TaxPayer.TaxAgent.TaxAgentUtin == taxAgentUtin).AsQueryable();
             }
 
 
@@ -533,17 +533,17 @@ namespace CyveNo.Data.Entity
             {
                 TaxCertificateDto TccMapping = new TaxCertificateDto
                 {
-                    Id = taxCert.TaxCertificateId.ToString(),
-                    TccNo = taxCert.CertificateNo,
-                    PayerName = taxCert.PayerName,
-                    PayerUtin = taxCert.PayerUtin,
+                    Id = taxCert.TccId.ToString(),
+                    TccNo = taxCert.TccNo,
+                    PayerName = taxCert.TaxPayer.PayerName,
+                    PayerUtin = taxCert.Utin,
                     TaxPayerReferenceNo = taxCert.TaxPayerReferenceNumber,
                     TaxAgentPayerId = taxCert.TaxPayerReferenceNumber,
-                    TaxAgentUtin = taxCert.TaxAgentUtin,
-                    TaxAgentName = taxCert.TaxAgentName,
-                    TaxYear = taxCert.TaxAssessmentYear,
-                    Description = taxCert.Description,
-                    AssessmentNumber = taxCert.Assessment.AssessmentNo,
+                    TaxAgentUtin = taxCert.TaxPayer.TaxAgent?.TaxAgentUtin,
+                    TaxAgentName = taxCert.TaxPayer.TaxAgent?.TaxAgentName,
+                    TaxYear = taxCert.TaxYear,
+                    Description = taxCert.IncomeSource,
+                    AssessmentNumber = _context.Assessments.Where(a => a.TaxPayerReferenceNumber == taxCert.TaxPayerReferenceNumber && a.PeriodID == taxCert.PeriodID && a.IsValid).Select(a => a.AssessmentNo).FirstOrDefault(),
                     IssueDate = taxCert.CreatedDate,
                     ExpiryDate = taxCert.CreatedDate.AddYears(1),
                     Payer = $"{taxCert.TaxPayer.TaxPayerName} ({taxCert.TaxPayer.PayerUtin})",

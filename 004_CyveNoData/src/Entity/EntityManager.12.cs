@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using GalriNo;
 using GalriNo.Domain;
+using GalriNo.Exceptions;
 using GalriNo.EntityFramework.Extensions;
 using GalriNo.Extensions;
 using GalriNo.Json.Extensions;
@@ -18,6 +19,7 @@ using CyveNo.Core.Domain.Dto;
 using CyveNo.Core.Utilities;
 using CyveNo.Core.Domain.ViewModel;
 using CyveNo.Core.Logging;
+using TaxPayerIndexType = CyveNo.Core.Domain.IncomeSourceClassifyId;
 
 namespace CyveNo.Data.Entity
 {

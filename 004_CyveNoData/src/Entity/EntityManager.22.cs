@@ -149,18 +149,18 @@ public partial class EntityManager : DisposableObject
         try
         {
             var taxPayerInfo = await _context.TaxPayers
-                .Where(x => x.TaxpayerReferenceId == taxPayerRefNo)
-                .Select(x => new { x.TaxpayerReferenceId })
+                .Where(x => x.TaxPayerReferenceNumber == taxPayerRefNo)
+                .Select(x => new { x.TaxPayerReferenceNumber })
                 .FirstOrDefaultAsync();
 
             var photoInfo = await _context.TaxPayerBiometrics
-                .Where(x => x.TaxpayerReferenceId == taxPayerRefNo)
+                .Where(x => x.TaxPayerReferenceNumber == taxPayerRefNo)
                 .Select(info => new { info.Photograph })
                 .FirstOrDefaultAsync();
 
             var biometricInfo = photoInfo == null ? null : new TaxPayerBiometric
             {
-                TaxpayerReferenceId = taxPayerRefNo,
+                TaxPayerReferenceNumber = taxPayerRefNo,
                 Photograph = CleanPhotograph(photoInfo.Photograph)
             };
 
@@ -174,7 +174,7 @@ public partial class EntityManager : DisposableObject
                 response.StatusMessage = "No data found";
                 response.RecordResponseObject = new TaxPayerBiometric()
                 {
-                    TaxpayerReferenceId = taxPayerRefNo,
+                    TaxPayerReferenceNumber = taxPayerRefNo,
                     Photograph = null
                 };
             }

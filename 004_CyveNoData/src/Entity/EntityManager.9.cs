@@ -16,6 +16,7 @@ namespace CyveNo.Data.Entity
     using CyveNo.Core.Domain.ViewModel;
     using CyveNo.Core.Logging;
     using CyveNo.Core.Utilities;
+    using EmployeeReturnsTypeEnum = CyveNo.Core.Domain.EmployeeReturnsType;
 
     public partial class EntityManager : GalriNo.DisposableObject
     {

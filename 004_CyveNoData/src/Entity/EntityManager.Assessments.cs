@@ -341,7 +341,7 @@ namespace CyveNo.Data.Entity
             return data.OrderByDescending(x => x.AssessmentYear).Take(3).MapToAssessmentViewModels();
         }
 
-        public AssessmentViewModel GetAssessmentStatus(string taxPayerReferenceNumber, string assessmentRefNo = null)
+        public AssessmentViewModel GetAssessmentStatus(string taxPayerReferenceNumber = null, string assessmentRefNo = null)
         {
             var data = _context.Assessments
                 .Where(x => x.MerchantId == _merchant.MerchantId);

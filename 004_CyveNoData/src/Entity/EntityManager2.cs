@@ -13,6 +13,7 @@ using CyveNo.Core.Domain.Dto;
 using CyveNo.Core.Domain.ViewModel;
 using CyveNo.Core.Logging;
 using Extensions = GalriNo.EntityFramework.Extensions;
+using ApprovalTypeEnum = CyveNo.Core.Domain.TccApprovalTypeEnum;
 
 namespace CyveNo.Data.Entity
 {

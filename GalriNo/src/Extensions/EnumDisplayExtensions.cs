@@ -16,5 +16,12 @@ namespace GalriNo.Extensions
             if (display?.GetName() != null) return display.GetName();
             return field.GetCustomAttribute<DescriptionAttribute>()?.Description ?? value.ToString();
         }
+
+        /// <summary>The member's [Description], else its name.</summary>
+        public static string GetDescription(this Enum value)
+        {
+            var field = value.GetType().GetField(value.ToString());
+            return field?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? value.ToString();
+        }
     }
 }

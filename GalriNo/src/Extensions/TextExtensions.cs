@@ -46,6 +46,18 @@ namespace GalriNo.Extensions
             return string.Concat(words.Select(w => char.ToUpper(w[0]) + w.Substring(1).ToLower()));
         }
 
+        /// <summary>Whether the text reads as a whole number (invariant culture, surrounding spaces allowed).</summary>
+        public static bool IsInteger(this string value)
+        {
+            return int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out _);
+        }
+
+        /// <summary>Whether the text reads as a decimal number (invariant culture, as ToDecimalOrDefault reads it).</summary>
+        public static bool IsDecimal(this string value)
+        {
+            return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out _);
+        }
+
         /// <summary>The text made safe inside a SQL string literal (single quotes doubled).</summary>
         public static string DbEncodeString(this string value)
         {
