@@ -2,6 +2,7 @@
 // CyveNo sends mail with. Send hands the message on to System.Net.Mail.SmtpClient, which reads
 // <system.net><mailSettings><smtp> from the application's config: with a pickup directory there, the
 // message is written there as an .eml file; with network delivery it goes to the first server added here.
+using System;
 using System.Collections.ObjectModel;
 using System.Configuration;
 using System.Net;
@@ -74,7 +75,12 @@ namespace MailBee.SmtpMail
                 if (section != null && section.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
                 {
                     client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
-                    client.PickupDirectoryLocation = section.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    // A relative folder is taken from the application's root (the web root under ASP.NET).
+                    var folder = section.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    if (!System.IO.Path.IsPathRooted(folder))
+                        folder = System.IO.Path.Combine(System.Web.HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory, folder);
+                    System.IO.Directory.CreateDirectory(folder);
+                    client.PickupDirectoryLocation = folder;
                 }
                 else
                 {
