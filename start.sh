@@ -15,7 +15,7 @@ export HOME="$RUN/home"
 
 STUB_EXE=stubs/CyveNoRemoteServices/bin/Debug/net48/CyveNoRemoteServices.exe
 if [ -f "$STUB_EXE" ]; then
-  nohup mono "$STUB_EXE" "$RUN/stubs" > "$RUN/stubs.log" 2>&1 &
+  nohup mono "$STUB_EXE" --records "$RUN/stubs" > "$RUN/stubs.log" 2>&1 &
   echo $! > "$RUN/stubs.pid"
 fi
 
@@ -27,7 +27,8 @@ sed "s|@ROOT@|$ROOT|g" deploy/nginx.conf.template > "$RUN/nginx.conf"
 nginx -c "$RUN/nginx.conf"
 
 for i in $(seq 1 60); do
-  if curl -s -o /dev/null http://127.0.0.1:8080/Account/Login; then break; fi
+  code=$(curl -s -o /dev/null -w "%{http_code}" http://127.0.0.1:8080/Account/Login || true)
+  if [ "$code" = "200" ]; then break; fi
   sleep 1
 done
 echo "CyveNo is up on http://127.0.0.1:8080/ (logs in $RUN)"
