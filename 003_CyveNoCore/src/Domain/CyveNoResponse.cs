@@ -12,14 +12,10 @@ namespace CyveNo.Core.Domain
         public string ReferenceNumber { get; set; }
 
         // The validation answer's shape: Message and Data read and write StatusMessage and ResponseObject.
-        public bool HasError { get; set; }
-        public ResponseCodes Code { get; set; }
         [JsonIgnore]
         public string Message { get => StatusMessage; set => StatusMessage = value; }
         [JsonIgnore]
         public TEntity Data { get => ResponseObject; set => ResponseObject = value; }
-        [JsonIgnore]
-        public Func<TEntity> TargetValidatedData { get; set; }
     }
 
     public class CyveNoResponse : CyveNoResponse<string>

@@ -1,0 +1,32 @@
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Web;
+using System.Web.Http;
+
+namespace CyveNo.Tests.Web
+{
+    /// <summary>
+    /// Puts a request on 127.0.0.1 (the seeded merchant's host) in place, as the site has it when an API call arrives.
+    /// </summary>
+    internal static class WebTestContext
+    {
+        public const string StaffUser = "{\"UserId\":1,\"Username\":\"admin@demo.example\",\"Fullname\":\"Ada Admin\",\"RevenueOffices\":[1,2,3],\"UserType\":4}";
+
+        static WebTestContext()
+        {
+            // EF reads its configuration once; under Mono that must happen before a web request is in place.
+            using (var context = new CyveNo.Data.CyveNoSuiteDataContext()) context.Merchants.Any();
+            System.AppDomain.CurrentDomain.SetData(".appPath", System.AppDomain.CurrentDomain.BaseDirectory);
+            System.AppDomain.CurrentDomain.SetData(".appVPath", "/");
+        }
+
+        public static T Controller<T>(string serviceUser = StaffUser) where T : ApiController, new()
+        {
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
+            var request = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1/api/test");
+            if (serviceUser != null) request.Headers.Add("Tss-SerUI", serviceUser);
+            return new T { Request = request, Configuration = new HttpConfiguration() };
+        }
+    }
+}
