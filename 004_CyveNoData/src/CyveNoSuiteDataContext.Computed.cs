@@ -1,0 +1,33 @@
+using System.Data.Entity;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace CyveNo.Data
+{
+    public partial class CyveNoSuiteDataContext
+    {
+        // PaymentNormalisation.AmountRemaining is a computed column of the database (Amount - AmountUsed): the
+        // in-memory database doesn't compute it, so it is set here on every payment that is written.
+        private void SetComputedColumns()
+        {
+            foreach (var entry in ChangeTracker.Entries<PaymentNormalisation>()
+                         .Where(x => x.State == EntityState.Added || x.State == EntityState.Modified))
+            {
+                entry.Entity.AmountRemaining = entry.Entity.Amount - entry.Entity.AmountUsed;
+            }
+        }
+
+        public override int SaveChanges()
+        {
+            SetComputedColumns();
+            return base.SaveChanges();
+        }
+
+        public override Task<int> SaveChangesAsync(CancellationToken cancellationToken)
+        {
+            SetComputedColumns();
+            return base.SaveChangesAsync(cancellationToken);
+        }
+    }
+}
