@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
+using Hangfire;
 
 namespace CyveNo.Tests.Web
 {
@@ -19,6 +20,8 @@ namespace CyveNo.Tests.Web
             using (var context = new CyveNo.Data.CyveNoSuiteDataContext()) context.Merchants.Any();
             System.AppDomain.CurrentDomain.SetData(".appPath", System.AppDomain.CurrentDomain.BaseDirectory);
             System.AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            // Jobs the API enqueues are stored, as the site's Hangfire does; no server runs them here.
+            Hangfire.GlobalConfiguration.Configuration.UseInMemoryStorage();
         }
 
         public static T Controller<T>(string serviceUser = StaffUser) where T : ApiController, new()
