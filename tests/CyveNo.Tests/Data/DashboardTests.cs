@@ -32,5 +32,16 @@ namespace CyveNo.Tests.Data
             Assert.DoesNotContain(payer, x => x.Url.Contains("ManageUser"));
             Assert.Contains(payer, x => x.Url.Contains("Assessments/View"));
         }
+
+        [Fact]
+        public void Profile_lists_the_users_own_revenue_offices()
+        {
+            using (var entityManager = new EntityManager("DEMO"))
+            {
+                var user = entityManager.GetUserSettings("hq@demo.example");
+                Assert.Equal(user.RevenueOffices.Count, entityManager.GetRevenueOffice(user.RevenueOffices).Count);
+                Assert.Single(entityManager.GetRevenueOffice(entityManager.GetUserSettings("approver@demo.example").RevenueOffices));
+            }
+        }
     }
 }
