@@ -40,7 +40,7 @@
             data.append('Input', JSON.stringify(input));
             data.append('FileDetails', JSON.stringify(names));
             api('POST', aurl + '/objection', data).then(function (r) {
-                showMessage(null, r.StatusMessage + (r.ReferenceNumber ? ' (' + r.ReferenceNumber + ')' : ''), r.Status);
+                showMessage(null, r.StatusMessage + (r.Status && r.ResponseObject ? ' (' + r.ResponseObject + ')' : ''), r.Status);
             });
         }
         if (sa) {
