@@ -35,6 +35,13 @@ namespace Telerik.Reporting.Services.WebApi
 
         private static string Cell(object value) => HttpUtility.HtmlEncode(value?.ToString() ?? "");
 
+        // A field the report does not show may not be readable for every record (the real renderer reads only bound fields).
+        private static string Cell(PropertyInfo field, object item)
+        {
+            try { return Cell(field.GetValue(item)); }
+            catch (TargetInvocationException) { return ""; }
+        }
+
         private static void AppendRows(StringBuilder html, System.Collections.Generic.List<object> rows)
         {
             if (rows.Count == 0)
@@ -51,7 +58,7 @@ namespace Telerik.Reporting.Services.WebApi
             {
                 html.Append("<tr>");
                 foreach (var field in fields)
-                    html.Append("<td>").Append(Cell(field.GetValue(row))).Append("</td>");
+                    html.Append("<td>").Append(Cell(field, row)).Append("</td>");
                 html.Append("</tr>");
             }
             html.Append("</tbody></table>");
@@ -62,7 +69,7 @@ namespace Telerik.Reporting.Services.WebApi
             html.Append("<table border=\"1\">");
             foreach (var field in Fields(item))
                 html.Append("<tr><th>").Append(HttpUtility.HtmlEncode(field.Name)).Append("</th><td>")
-                    .Append(Cell(field.GetValue(item))).Append("</td></tr>");
+                    .Append(Cell(field, item)).Append("</td></tr>");
             html.Append("</table>");
         }
     }
