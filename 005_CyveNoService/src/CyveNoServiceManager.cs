@@ -30,14 +30,15 @@ namespace CyveNo.Service
         private const string FetchAgentMethod = "api/reg/fetchAgent/";
 
         /// <summary>
-        /// The registry record of each payer UTIN, one response per UTIN (ReferenceNumber = the UTIN asked for).
+        /// The registry record of each payer UTIN the registry holds, one response per record (ReferenceNumber = the UTIN
+        /// asked for); a UTIN without a record gets no response, so that each caller answers with its own message.
         /// With <paramref name="assignReferenceNumber"/>, a record without a reference number of this merchant gets a
         /// new one, so that the caller can register it and go on with that number.
         /// </summary>
         public List<CyveNoResponse<TaxPayerDto>> GetPayerRegistrationData(string merchantCode, List<string> payerUtins, bool assignReferenceNumber = true)
         {
             return FetchRegistrationData<RegistrationPullResponse, TaxPayerDto>(merchantCode, payerUtins, FetchPayerMethod,
-                "Unable to retrieve payer information", x => MapToTaxPayerDto(x, merchantCode, assignReferenceNumber));
+                x => MapToTaxPayerDto(x, merchantCode, assignReferenceNumber));
         }
 
         /// <summary>The registry records of a batch of payer UTINs (employer returns), with reference numbers assigned.</summary>
@@ -46,11 +47,11 @@ namespace CyveNo.Service
             return GetPayerRegistrationData(merchantCode, payerUtins);
         }
 
-        /// <summary>The registry record of each agent UTIN, one response per UTIN (ReferenceNumber = the UTIN asked for).</summary>
+        /// <summary>The registry record of each agent UTIN the registry holds, as for payers.</summary>
         public List<CyveNoResponse<TaxAgentDto>> GetAgentRegistrationData(string merchantCode, List<string> agentUtins, bool assignReferenceNumber = true)
         {
             return FetchRegistrationData<RegistrationPullResponseAgent, TaxAgentDto>(merchantCode, agentUtins, FetchAgentMethod,
-                "Unable to retrieve agent information", x => MapToTaxAgentDto(x, merchantCode, assignReferenceNumber));
+                x => MapToTaxAgentDto(x, merchantCode, assignReferenceNumber));
         }
 
         /// <summary>
@@ -146,7 +147,7 @@ namespace CyveNo.Service
         }
 
         private static List<CyveNoResponse<TDto>> FetchRegistrationData<TRecord, TDto>(string merchantCode, List<string> utins,
-            string apiMethod, string failureMessage, Func<TRecord, TDto> map)
+            string apiMethod, Func<TRecord, TDto> map)
         {
             List<RegistrationResponseRecord<TRecord>> records;
             try
@@ -164,22 +165,23 @@ namespace CyveNo.Service
             catch (Exception exception)
             {
                 CyveNoLog.LogException(exception);
-                return utins.Select(x => new CyveNoResponse<TDto> { ReferenceNumber = x, StatusMessage = failureMessage }).ToList();
+                return new List<CyveNoResponse<TDto>>();
             }
 
-            return utins.Select(utin =>
-            {
-                var record = records?.FirstOrDefault(x => x.Utin == utin?.Trim() && x.MerchantCode == merchantCode);
-                var isSuccessful = record != null && record.StatusCode == "00" && record.ResponseObject != null;
-                return new CyveNoResponse<TDto>
+            return utins.Select(utin => new
                 {
-                    Status = isSuccessful,
-                    StatusCode = record?.StatusCode,
-                    StatusMessage = record == null ? $"No Record found for {utin}" : record.StatusMessage,
-                    ReferenceNumber = utin,
-                    ResponseObject = isSuccessful ? map(record.ResponseObject) : default
-                };
-            }).ToList();
+                    utin,
+                    record = records?.FirstOrDefault(x => x.Utin == utin?.Trim() && x.MerchantCode == merchantCode)
+                })
+                .Where(x => x.record != null && x.record.StatusCode == "00" && x.record.ResponseObject != null)
+                .Select(x => new CyveNoResponse<TDto>
+                {
+                    Status = true,
+                    StatusCode = x.record.StatusCode,
+                    StatusMessage = x.record.StatusMessage,
+                    ReferenceNumber = x.utin,
+                    ResponseObject = map(x.record.ResponseObject)
+                }).ToList();
         }
 
         private static TaxPayerDto MapToTaxPayerDto(RegistrationPullResponse x, string merchantCode, bool assignReferenceNumber)

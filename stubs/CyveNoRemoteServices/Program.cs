@@ -35,6 +35,7 @@ namespace CyveNoRemoteServices
             var registry = new Registry(Path.Combine(dataDir, "registry.json"), records);
             var routes = new Dictionary<string, Action<HttpListenerContext>>(StringComparer.OrdinalIgnoreCase)
             {
+                ["GET "] = registry.List,
                 ["POST api/reg/fetchPayer"] = registry.FetchPayers,
                 ["POST api/reg/fetchAgent"] = registry.FetchAgents,
                 ["POST Individual"] = c => registry.Portal(c, "ind", false),

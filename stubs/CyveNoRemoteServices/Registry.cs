@@ -4,7 +4,8 @@
 // RegistrationPullResponseAgent) from Data/registry.json; and the registration portal pages `Individual`,
 // `Organization`, `EditIndReg`, `EditOrgReg` that Registration/RegistrationRedirect posts to, which take a name,
 // assign a new UTIN (next free number) or edit the record, and post the result back to the caller's ReturnUrl
-// (utin, name, type, message_code, message, transactiontype) as Registration/Confirmation reads it.
+// (utin, name, type, message_code, message, transactiontype) as Registration/Confirmation reads it. The root
+// path lists the records by UTIN, name and revenue office (RegistrationExportServiceUrl, the localise pages' list).
 // New and edited records are kept in registry-changes.json in the records folder and read again on start.
 using System;
 using System.Collections.Generic;
@@ -56,6 +57,27 @@ namespace CyveNoRemoteServices
             Fetch(context, _agents, "TaxAgentTIN");
         }
 
+        /// <summary>The registry's payers and agents: UTIN, name and revenue office of each.</summary>
+        public void List(HttpListenerContext context)
+        {
+            lock (_lock)
+                Program.WriteJson(context, 200, new
+                {
+                    Payers = _payers.Select(x => new
+                    {
+                        PayerUtin = x.Value<string>("PayerUtin"),
+                        Name = string.Join(" ", new[] { "Surname", "FirstName", "OtherName" }.Select(f => x.Value<string>(f)).Where(v => !string.IsNullOrEmpty(v))),
+                        RevenueOfficeId = x.Value<long?>("RevenueOfficeId"),
+                    }),
+                    Agents = _agents.Select(x => new
+                    {
+                        TaxAgentTIN = x.Value<string>("TaxAgentTIN"),
+                        Name = x.Value<string>("OrganizationName"),
+                        RevenueOfficeId = x.Value<long?>("RevenueOfficeId"),
+                    }),
+                });
+        }
+
         /// <summary>One RegistrationResponseInfo (Status, StatusCode, StatusMessage, ResponseObject, Utin, MerchantCode)
         /// per requested {Utin, MerchantCode}: "00" with the record, or "-1" with no record.</summary>
         private void Fetch(HttpListenerContext context, List<JObject> list, string utinField)
@@ -104,7 +126,7 @@ namespace CyveNoRemoteServices
             var list = isPayer ? _payers : _agents;
             var utinField = isPayer ? "PayerUtin" : "TaxAgentTIN";
             var nameFields = isPayer ? new[] { "Surname", "FirstName", "OtherName" } : new[] { "OrganizationName" };
-            var contactFields = isPayer ? new[] { "Email", "PhoneNo" } : new[] { "Email", "MobileLine" };
+            var contactFields = isPayer ? new[] { "Email", "PhoneNo", "RevenueOfficeId" } : new[] { "Email", "MobileLine", "RevenueOfficeId" };
             var transactionType = edit ? "Edit" : "New";
             form.TryGetValue("Utin", out var utin);
             utin = utin?.Trim();
@@ -146,6 +168,7 @@ namespace CyveNoRemoteServices
 
                 foreach (var field in nameFields.Concat(contactFields))
                     record[field] = form.TryGetValue(field, out var value) && value.Trim().Length > 0 ? value.Trim() : null;
+                record["RevenueOfficeId"] = long.TryParse(record.Value<string>("RevenueOfficeId"), out var office) ? office : (long?)null;
 
                 var changes = (JArray)_changes[isPayer ? "Payers" : "Agents"];
                 changes.Where(x => x.Value<string>(utinField) == utin).ToList().ForEach(x => x.Remove());

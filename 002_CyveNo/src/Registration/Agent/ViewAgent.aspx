@@ -9,6 +9,7 @@
         <tr><th>Registration no.</th><td><%= HttpUtility.HtmlEncode(GetItemDetails.RegistrationNo) %></td></tr>
         <tr><th>Office line</th><td><%= HttpUtility.HtmlEncode(GetItemDetails.OfficeLandLine) %></td></tr>
         <tr><th>Revenue office</th><td id="revenueOfficeName"><%= HttpUtility.HtmlEncode(GetItemDetails.RevenueOfficeName) %></td></tr>
+        <tr><th>State registry</th><td><%= HttpUtility.HtmlEncode(GetItem.OrganizationName) %>, <%= HttpUtility.HtmlEncode(GetItem.Address1) %> <%= HttpUtility.HtmlEncode(GetItem.City) %></td></tr>
     </table>
     <div id="editor" style="display:none">
         <h2>Maintain</h2>

@@ -10,6 +10,7 @@
         <tr><th>Employer</th><td><%= HttpUtility.HtmlEncode(GetItemDetails.TaxAgentName) %> (<%= HttpUtility.HtmlEncode(GetItemDetails.TaxAgentUtin) %>)</td></tr>
         <tr><th>Payer type</th><td><%= HttpUtility.HtmlEncode(GetItemDetails.TaxPayerTypeName) %></td></tr>
         <tr><th>Revenue office</th><td id="revenueOfficeName"><%= HttpUtility.HtmlEncode(GetItemDetails.RevenueOfficeName) %></td></tr>
+        <tr><th>State registry</th><td><%= HttpUtility.HtmlEncode(GetItem.PayerName) %>, <%= HttpUtility.HtmlEncode(GetItem.Occupation) %>, <%= HttpUtility.HtmlEncode(GetItem.AddressLine1) %> <%= HttpUtility.HtmlEncode(GetItem.City) %></td></tr>
     </table>
     <div id="editor" style="display:none">
         <h2>Maintain</h2>
