@@ -16,7 +16,7 @@ namespace CyveNo.Data
         public string CreatedBy { get; set; }
         public bool ItemStatus { get; set; }
         public int UserRoleType { get; set; }
-        public long UserId { get; set; }
+        public long? UserId { get; set; }
 
         public AssessmentIncomeTypeEnum IncomeTypeEnum => (AssessmentIncomeTypeEnum)IncomeTypeId;
         public AssessmentUserRoleTypeEnum RoleTypeEnum => (AssessmentUserRoleTypeEnum)UserRoleType;

@@ -16,6 +16,13 @@ namespace CyveNo.Data
             {
                 entry.Entity.AmountRemaining = entry.Entity.Amount - entry.Entity.AmountUsed;
             }
+
+            // Assessment.NetPayable likewise (TaxPaid + TaxCredit - TaxPayable: below zero while tax is owed).
+            foreach (var entry in ChangeTracker.Entries<Assessment>()
+                         .Where(x => x.State == EntityState.Added || x.State == EntityState.Modified))
+            {
+                entry.Entity.NetPayable = entry.Entity.TaxPaid + entry.Entity.TaxCredit - entry.Entity.TaxPayable;
+            }
         }
 
         public override int SaveChanges()

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Net.Configuration;
@@ -29,7 +31,12 @@ namespace CyveNo.Data.Entity
                 if (section != null && section.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
                 {
                     client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
-                    client.PickupDirectoryLocation = section.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    // A relative folder is taken from the application's root (the web root under ASP.NET).
+                    var folder = section.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    if (!Path.IsPathRooted(folder))
+                        folder = Path.Combine(System.Web.HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory, folder);
+                    Directory.CreateDirectory(folder);
+                    client.PickupDirectoryLocation = folder;
                 }
 
                 var sender = string.IsNullOrWhiteSpace(fromAddress) ? section?.From : fromAddress;
