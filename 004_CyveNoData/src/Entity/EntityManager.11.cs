@@ -363,7 +363,7 @@ namespace CyveNo.Data.Entity
 
             var qList = GetTaxCertificateFull(tccNo, payerReference, localSettings);
 
-            if (qList == null)
+            if (qList?.Item1 == null)
             {
                 response.Status = false;
                 response.StatusMessage = $"Unknown Tcc Information Detected: TccNo. {tccNo}";

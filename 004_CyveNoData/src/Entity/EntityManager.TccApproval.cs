@@ -89,6 +89,7 @@ namespace CyveNo.Data.Entity
         public CyveNoResponse<List<string>> ProcessTccInformationToOldCyveNo()
         {
             var response = new CyveNoResponse<List<string>> { ResponseObject = new List<string>() };
+            var failures = new List<string>();
 
             var certificates = _context.TaxCertificates
                 .Where(x => x.MerchantId == _merchant.MerchantId && x.IsApproved == true && !x.IsDeleted && !x.IsDownloadToOldCyveNo)
@@ -99,7 +100,8 @@ namespace CyveNo.Data.Entity
                 var result = SendApprovedTccInfoToOnlineOldCyveNo(certificate.TccNo);
                 if (result.StatusMessage != null)
                 {
-                    CyveNoLog.Log.Error($"TCC {certificate.TccNo} was not sent: {result.StatusMessage}");
+                    failures.Add($"TCC {certificate.TccNo} was not sent: {result.StatusMessage}");
+                    CyveNoLog.Log.Error(failures.Last());
                     continue;
                 }
 
@@ -109,7 +111,8 @@ namespace CyveNo.Data.Entity
 
             _context.SaveChanges();
             response.Status = true;
-            response.StatusMessage = $"{response.ResponseObject.Count} of {certificates.Count} approved Tax Clearance Certificate(s) sent.";
+            response.StatusMessage = $"{response.ResponseObject.Count} of {certificates.Count} approved Tax Clearance Certificate(s) sent." +
+                                     string.Concat(failures.Select(x => " " + x));
             return response;
         }
     }

@@ -68,7 +68,7 @@ namespace CyveNo.Service.Tcc
 
         private List<TccDto> GetApprovedCertificates(List<string> tccNos)
         {
-            var certificates = _entityManager.GetTaxCertificates(tccNos).Where(x => x.IsApproved == true).ToList();
+            var certificates = _entityManager.GetTaxCertificates(tccNos).Select(x => _entityManager.GetTaxCertificates(x.TccNo, x.Utin)).Where(x => x != null).ToList();
             var notFound = tccNos.Except(certificates.Select(x => x.TccNo)).ToList();
             if (notFound.Any())
             {

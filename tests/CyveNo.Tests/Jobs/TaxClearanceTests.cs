@@ -1,0 +1,284 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web.Http;
+using System.Web.Http.Results;
+using CyveNo.Controllers;
+using CyveNo.Core.Domain;
+using CyveNo.Core.Domain.Dto;
+using CyveNo.Core.Domain.ViewModel;
+using CyveNo.Data;
+using CyveNo.Data.Entity;
+using CyveNo.Models;
+using CyveNo.Service.Tcc;
+using CyveNo.Tests.Web;
+using DevExtreme.AspNet.Data.ResponseModel;
+using GalriNo.Utilities;
+using Hangfire;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace CyveNo.Tests.Jobs
+{
+    /// <summary>Section G: tax clearance certificates, each test on a payer of its own with approved 2023-2025 assessments.</summary>
+    public class TaxClearanceTests
+    {
+        private const string Officer = "{\"UserId\":2,\"Username\":\"officer@demo.example\",\"Fullname\":\"Tunde Officer\",\"RevenueOffices\":[1],\"UserType\":1}";
+        private const string Validator = "{\"UserId\":3,\"Username\":\"validator@demo.example\",\"Fullname\":\"Vera Validator\",\"RevenueOffices\":[1],\"UserType\":2}";
+        private const string Approver = "{\"UserId\":4,\"Username\":\"approver@demo.example\",\"Fullname\":\"Ayo Approver\",\"RevenueOffices\":[1],\"UserType\":8}";
+
+        private static string Payer(params int[] years)
+        {
+            var id = Guid.NewGuid().ToString("N");
+            var prn = "DEMOt" + id.Substring(0, 31);
+            var utin = "7" + ((uint)id.GetHashCode() % 1000000000).ToString("D9");
+            using (var context = new CyveNoSuiteDataContext())
+            {
+                context.TaxPayers.Add(new TaxPayer
+                {
+                    TaxPayerReferenceNumber = prn, PayerUtin = utin, LastName = "Test", FirstName = "Payer" + utin, Email = $"{utin}@demo.example",
+                    AddressId = 7, MerchantId = 1, RevenueOfficeId = 1, CreatedBy = "Test", CreatedDate = DateTime.Now, IsActive = true, RegMode = "TO"
+                });
+                foreach (var year in years.Any() ? years : new[] { 2023, 2024, 2025 })
+                {
+                    context.Assessments.Add(new Assessment
+                    {
+                        MerchantId = 1, AssessmentDate = DateTime.Now, AssessmentYear = year, AssessmentCount = 1, AssessmentNo = $"{utin}/{year}/1",
+                        TaxPayerReferenceNumber = prn, PeriodID = year - 2020, Months = 12, GrossIncome = 4000000m, TaxPayable = 280000m,
+                        TaxPaid = 280000m, NetPayable = 0m, PaymentReceipt = $"R-{utin}-{year}", TransactionId = Guid.NewGuid(), CreatedBy = "Test",
+                        CreatedDate = DateTime.Now, RegMode = "TO", RevenueOfficeId = 1, IncomeSourceClassifyId = 1, MaxApprovalCount = 1,
+                        ApprovalCount = 1, IsValid = true, IsValidated = true, IsApproved = true, IsFresh = true, IsUploaded = true
+                    });
+                }
+                context.SaveChanges();
+            }
+            return prn;
+        }
+
+        private static dynamic Body(IHttpActionResult result) => ((dynamic)result).Content;
+
+        private static CyveNoResponse Apply(string prn, int periodId = 5) =>
+            Body(WebTestContext.Controller<TaxClearanceController>(Officer)
+                .ProcessTaxClearanceApplication(new TaxCertificateApplicationDto { ReferenceNumber = prn, PeriodId = periodId }));
+
+        private static long ApplicationId(string prn)
+        {
+            using (var context = new CyveNoSuiteDataContext())
+                return context.TccApplications.Where(x => x.TaxPayerReferenceNumber == prn).Max(x => x.TccApplicationId);
+        }
+
+        private static CyveNoResponse Validate(string prn) =>
+            Body(WebTestContext.Controller<TaxClearanceController>(Validator).PostTaxClearanceValidationDetails(
+                new TaxCertificateApplicationDto { ReferenceNumber = prn, AppId = ApplicationId(prn), Comments = "Paid" }));
+
+        private static CyveNoResponse Decide(string prn, string tccNo, bool approve) =>
+            Body(WebTestContext.Controller<TaxClearanceController>(Approver).PostTaxClearancesForApproval(new List<TccApprovalDetails>
+                { new TccApprovalDetails { TccNo = tccNo, TaxPayerReferenceNumber = prn, ApprovalStatus = approve, ApprovedBy = "Ayo Approver" } }));
+
+        private static string Issued(string prn)
+        {
+            Assert.True(Apply(prn).Status);
+            return Validate(prn).ResponseObject;
+        }
+
+        private static string Approved(string prn)
+        {
+            var tccNo = Issued(prn);
+            Assert.True(Decide(prn, tccNo, true).Status);
+            return tccNo;
+        }
+
+        private static TaxCertificate Certificate(string tccNo)
+        {
+            using (var context = new CyveNoSuiteDataContext()) return context.TaxCertificates.Single(x => x.TccNo == tccNo);
+        }
+
+        private static string Utin(string prn)
+        {
+            using (var context = new CyveNoSuiteDataContext()) return context.TaxPayers.Single(x => x.TaxPayerReferenceNumber == prn).PayerUtin;
+        }
+
+        private static List<T> Grid<T>(IHttpActionResult result) => ((LoadResult)Body(result)).data.Cast<T>().ToList();
+
+        [Fact]
+        public async Task G1_payer_with_approved_assessments_applies_once_a_period()
+        {
+            var prn = Payer();
+            var ready = await WebTestContext.Controller<TaxClearanceController>(Officer).TaxClearanceRequirementValidation(prn, 5);
+            Assert.Equal("Your application is ready for submission", (string)Body(ready).StatusMessage);
+
+            var applied = Apply(prn);
+            Assert.True(applied.Status);
+            Assert.StartsWith($"{Utin(prn)}/2026/", applied.ResponseObject);
+            Assert.StartsWith("Application for Tax Clearance Certificate already exist for", Apply(prn).StatusMessage);
+            Assert.Equal("Unknown payer information", Apply("DEMOunknown").StatusMessage);
+        }
+
+        [Fact]
+        public void G2_validation_issues_the_certificate_number_and_needs_the_periods_assessment()
+        {
+            var prn = Payer();
+            Assert.True(Apply(prn).Status);
+            var pending = Grid<TaxClearanceApplicationViewModel>(WebTestContext.Controller<TaxClearanceController>(Validator)
+                .TaxClearanceValidateApplication(new DataSourceLoadOptions()));
+            Assert.Contains(pending, x => x.TaxPayerReferenceNumber == prn);
+
+            var validated = Validate(prn);
+            Assert.True(validated.Status, validated.StatusMessage);
+            Assert.StartsWith($"12{DateTime.Now:yy}{DateTime.Now.DayOfYear:D3}", validated.ResponseObject);
+            var certificate = Certificate(validated.ResponseObject);
+            Assert.Null(certificate.IsApproved);
+            Assert.Equal(new DateTime(2026, 12, 31), certificate.ExpiryDate);
+
+            var early = Payer(2024, 2025);
+            Assert.True(Apply(early, 3).Status);
+            Assert.Equal($"Unable to find any valid assessment for [UTIN = {Utin(early)} ], Please contact the administrator.", Validate(early).StatusMessage);
+        }
+
+        [Fact]
+        public void G3_approval_approves_and_queues_the_payers_mail_and_the_push()
+        {
+            var prn = Payer();
+            var tccNo = Issued(prn);
+            var listed = Grid<TccApprovalDto>(WebTestContext.Controller<TaxClearanceController>(Approver).GetTaxClearancesForApproval(new DataSourceLoadOptions()));
+            Assert.Contains(listed, x => x.TccNo == tccNo);
+
+            var queued = JobStorage.Current.GetMonitoringApi().EnqueuedCount("default");
+            Assert.True(Decide(prn, tccNo, true).Status);
+            Assert.Equal(queued + 2, JobStorage.Current.GetMonitoringApi().EnqueuedCount("default"));
+            Assert.True(Certificate(tccNo).IsApproved);
+        }
+
+        [Fact]
+        public async Task G3_refused_certificate_is_withdrawn_and_a_wrong_payer_is_refused()
+        {
+            var prn = Payer();
+            var tccNo = Issued(prn);
+            Assert.Equal("Inconsistent record count. Please reload the page and try again.", Decide(Payer(), tccNo, true).StatusMessage);
+
+            Assert.True(Decide(prn, tccNo, false).Status);
+            Assert.True(Certificate(tccNo).IsDeleted);
+            var again = await WebTestContext.Controller<TaxClearanceController>(Officer).TaxClearanceRequirementValidation(prn, 5);
+            Assert.True((bool)Body(again).Status);
+        }
+
+        [Fact]
+        public async Task G4_payer_sees_only_approved_certificates_and_their_history()
+        {
+            var prn = Payer();
+            var tccNo = Issued(prn);
+            var self = JsonConvert.SerializeObject(new ServiceUserInfo { ReferenceNumber = prn, IsSelfServiceUser = true, UserType = UserType.Taxpayer });
+            Assert.Empty(Grid<TccDto>(WebTestContext.Controller<TaxClearanceController>(self).GetTaxClearances(new DataSourceLoadOptions())));
+
+            Assert.True(Decide(prn, tccNo, true).Status);
+            Assert.Equal(tccNo, Grid<TccDto>(WebTestContext.Controller<TaxClearanceController>(self).GetTaxClearances(new DataSourceLoadOptions())).Single().TccNo);
+            var history = await WebTestContext.Controller<TaxClearanceController>().DisplayTccHistoryAsyn(new DataSourceLoadOptions(), Utin(prn), "Individual");
+            Assert.Contains(tccNo, JsonConvert.SerializeObject(Body(history)));
+        }
+
+        [Fact]
+        public void G5_mail_request_is_queued_and_needs_the_senders_address()
+        {
+            var controller = WebTestContext.Controller<TaxClearanceController>();
+            controller.Request.Headers.Add("nm", "Kemi Clerk");
+            controller.Request.Headers.Add("ea", "kemi@demo.example");
+            Assert.Equal("Request has been submitted and will be processed immediately",
+                ((CyveNoResponse)Body(controller.SendTaxClearancesAsEmail(new List<string> { "122600011" }))).StatusMessage);
+
+            controller = WebTestContext.Controller<TaxClearanceController>();
+            controller.Request.Headers.Add("nm", "Kemi Clerk");
+            Assert.Equal("Invalid parameters 4", ((BadRequestErrorMessageResult)controller.SendTaxClearancesAsEmail(new List<string> { "122600011" })).Message);
+        }
+
+        [Fact]
+        public async Task G5_certificate_mail_carries_its_pdf_and_skips_a_nullified_certificate()
+        {
+            var tccNo = Approved(Payer());
+            var nullified = Approved(Payer());
+            using (var context = new CyveNoSuiteDataContext())
+            {
+                context.TaxCertificates.Single(x => x.TccNo == nullified).IsDeleted = true;
+                context.SaveChanges();
+            }
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var folder = "/tmp/cyveno-test-mail";
+            Directory.CreateDirectory(folder);
+            var before = Directory.GetFiles(folder, "*.eml").ToList();
+            using (var pdfService = new HttpListener())
+            {
+                pdfService.Prefixes.Add($"http://127.0.0.1:{port}/");
+                pdfService.Start();
+                var serving = Task.Run(async () =>
+                {
+                    var request = await pdfService.GetContextAsync();
+                    var pdf = Encoding.ASCII.GetBytes("%PDF-1.4 " + request.Request.Url.Query);
+                    request.Response.OutputStream.Write(pdf, 0, pdf.Length);
+                    request.Response.Close();
+                });
+                await new TaxCertificateService().SendTaxCertificatesWithBarcodeAsync("DEMO", new List<string> { tccNo, nullified },
+                    new NameValue("Kemi Clerk", "kemi@demo.example"), $"http://127.0.0.1:{port}/view-tcc-certificate?tccNo=", true);
+                await serving;
+            }
+
+            var mail = Directory.GetFiles(folder, "*.eml").Except(before).Single();
+            var text = File.ReadAllText(mail);
+            File.Delete(mail);
+            Assert.Contains($"Tax Clearance Certificate {tccNo}.pdf", text);
+            Assert.Contains("kemi@demo.example", text);
+        }
+
+        [Fact]
+        public void G7_print_data_holds_three_years_and_the_settings_and_refuses_another_payer()
+        {
+            var prn = Payer();
+            var tccNo = Approved(prn);
+            var printed = (CyveNoResponse<PrintingTccInfo>)Body(WebTestContext.Controller<TaxClearanceController>().GetTaxCertificateDetailsForPrinting(tccNo, prn));
+            Assert.Equal(new[] { 2025, 2024, 2023 }, printed.ResponseObject.TccDtos.TccInfos.Select(x => x.Year));
+            Assert.Equal("DEMO STATE INTERNAL REVENUE SERVICE", printed.ResponseObject.TccConfig[MerchantLocalSettingEnum.TccConfigHeader]);
+            Assert.Equal("Ada Demo", printed.ResponseObject.TccSign.SignatoryName);
+
+            var other = (CyveNoResponse<PrintingTccInfo>)Body(WebTestContext.Controller<TaxClearanceController>().GetTaxCertificateDetailsForPrinting(tccNo, Payer()));
+            Assert.Equal($"Unknown Tcc Information Detected: TccNo. {tccNo}", other.StatusMessage);
+        }
+
+        [Fact]
+        public void G8_nullification_goes_maker_checker_approver_then_verification_fails()
+        {
+            var prn = Payer();
+            var tccNo = Approved(prn);
+            var utin = Utin(prn);
+            CyveNoResponse Step(string user, AppUserRoleEnum role) => Body(WebTestContext.Controller<TaxClearanceController>(user).PostTaxClearanceReversal(
+                new TccReversalApprovalDetails { TccNo = tccNo, TaxPayerReferenceNumber = prn, ApprovalStatus = true, ApprovedBy = user, AppUserRoleEnum = role }));
+            Assert.Equal("Record Found", ((dynamic)Body(WebTestContext.Controller<TaxClearanceController>().GetTaxCertificate(tccNo, utin))).StatusMessage);
+
+            Assert.True(Step(Officer, AppUserRoleEnum.PreApprover).Status);
+            Assert.Equal("This request cannot be treated. Kindly refresh the page and try again.", Step(Approver, AppUserRoleEnum.Approver).StatusMessage);
+            Assert.Contains(Grid<TccReversalViewModel>(WebTestContext.Controller<TaxClearanceController>(Validator).GetTaxClearanceReversal(new DataSourceLoadOptions(), false)), x => x.TccNo == tccNo);
+            Assert.True(Step(Validator, AppUserRoleEnum.PostingOfficer).Status);
+            Assert.Contains(Grid<TccReversalViewModel>(WebTestContext.Controller<TaxClearanceController>(Approver).GetTaxClearanceReversal(new DataSourceLoadOptions(), true)), x => x.TccNo == tccNo);
+            Assert.True(Step(Approver, AppUserRoleEnum.Approver).Status);
+
+            var verified = Body(WebTestContext.Controller<TaxClearanceController>().GetTaxCertificate(tccNo, utin));
+            Assert.Equal("Record Not Found", (string)verified.StatusMessage);
+        }
+
+        [Fact]
+        public void G9_push_to_the_older_cyveno_reports_the_stored_procedure_failure()
+        {
+            var tccNo = Approved(Payer());
+            var pushed = (CyveNoResponse<List<string>>)Body(WebTestContext.Controller<TaxClearanceController>().GetSelectedAsstRefNoToUpdatePayment());
+            Assert.DoesNotContain(tccNo, pushed.ResponseObject);
+            Assert.Contains($"TCC {tccNo} was not sent: ", pushed.StatusMessage);
+            Assert.False(Certificate(tccNo).IsDownloadToOldCyveNo);
+        }
+    }
+}
