@@ -16,6 +16,11 @@ namespace CyveNo.Data
             {
                 entry.Entity.AmountRemaining = entry.Entity.Amount - entry.Entity.AmountUsed;
             }
+            // So is an employee return's NetTax (TaxDeducted - TaxPayable), which its Remark reads.
+            foreach (var entry in ChangeTracker.Entries<EmployeeAnnualReturn>().Where(x => x.State == EntityState.Added))
+                entry.Entity.NetTax = entry.Entity.TaxDeducted - entry.Entity.TaxPayable;
+            foreach (var entry in ChangeTracker.Entries<EmployeeMonthlyReturn>().Where(x => x.State == EntityState.Added))
+                entry.Entity.NetTax = entry.Entity.TaxDeducted - entry.Entity.TaxPayable;
         }
 
         public override int SaveChanges()

@@ -27,6 +27,11 @@ namespace CyveNo.Controllers
                 return BadRequest("No parameter found from self service annual returns");
             }
 
+            if (!ValidateMerchant())
+            {
+                return BadRequest("Invalid parameters");
+            }
+
             var singleannualReturns = annualReturns.FirstOrDefault();
 
             var responseOnly = new AnnualReturnsSelfServiceTempDto

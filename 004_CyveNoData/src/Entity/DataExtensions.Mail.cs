@@ -29,7 +29,12 @@ namespace CyveNo.Data.Entity
                 if (section != null && section.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
                 {
                     client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
-                    client.PickupDirectoryLocation = section.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    // a relative folder is taken from the application's root (the web root under ASP.NET, also on job threads)
+                    var folder = section.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    if (!System.IO.Path.IsPathRooted(folder))
+                        folder = System.IO.Path.Combine(System.Web.HttpRuntime.AppDomainAppPath ?? System.AppDomain.CurrentDomain.BaseDirectory, folder);
+                    System.IO.Directory.CreateDirectory(folder);
+                    client.PickupDirectoryLocation = folder;
                 }
 
                 var sender = string.IsNullOrWhiteSpace(fromAddress) ? section?.From : fromAddress;

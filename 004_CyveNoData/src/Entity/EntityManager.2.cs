@@ -55,7 +55,7 @@ namespace CyveNo.Data.Entity
                     StaffId = item.StaffId,
                     Months = item.Months,
                     Income = item.Income,
-                    PeriodID = period,
+                    PeriodID = periodID,
                     Year = period,
                     TaxDeducted = item.TaxDeducted,
                     BenefitInKind = item.BenefitInKind,

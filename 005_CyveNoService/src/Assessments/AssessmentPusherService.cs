@@ -19,7 +19,7 @@ namespace CyveNo.Service.Assessments
             {
                 Core.Logging.CyveNoLog.Log.DebugFormat("Processing Assessment Push for Merchant::{merchantName}", merchant.Name);
                 _entityManager = new EntityManager(merchant.Value);
-                _entityManager.PostAssessmentForPaymentCodeAsync();
+                _entityManager.PostAssessmentForPaymentCodeAsync().GetAwaiter().GetResult();
             }
         }
 
@@ -31,7 +31,7 @@ namespace CyveNo.Service.Assessments
             {
                 Core.Logging.CyveNoLog.Log.DebugFormat("Processing Approved Assessment To Recipent Email for Merchant::{merchantName}", merchant.Name);
                 _entityManager = new EntityManager(merchant.Value);
-                _entityManager.SendApprovedDirectAssessmentToRecipentEmailAsync(null, null);
+                _entityManager.SendApprovedDirectAssessmentToRecipentEmailAsync(null, null).GetAwaiter().GetResult();
             }
         }
         public void PushAppTccOnline(IEnumerable<string> tccToPush)

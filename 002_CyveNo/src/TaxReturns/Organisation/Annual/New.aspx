@@ -13,7 +13,7 @@
 <asp:Content ID="Scripts" ContentPlaceHolderID="PageLevelScriptSection" runat="server">
     <script>
         var agents = [];
-        document.getElementById('templateLink').href = rurl + 'AnnualReturnsTemplate.xlsx';
+        document.getElementById('templateLink').href = rurl + 'Downloads/AnnualReturnsTemplate.xlsx';
         function pickAgent() {
             var ref = document.getElementById('agent').value;
             document.getElementById(hfsa).value = ref;
