@@ -20,15 +20,13 @@ using GalriNo.Utilities;
 using Hangfire;
 using Newtonsoft.Json;
 using Xunit;
+using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
     /// <summary>Individual returns, assessments and their validation (JOBS.md D1-D11, D15, D16), on payers each test registers.</summary>
     public class AssessmentTests
     {
-        private const string Officer = "{\"UserId\":2,\"Username\":\"officer@demo.example\",\"Fullname\":\"Tunde Officer\",\"RevenueOffices\":[1],\"UserType\":1}";
-        private const string Validator = "{\"UserId\":3,\"Username\":\"validator@demo.example\",\"Fullname\":\"Vera Validator\",\"RevenueOffices\":[1],\"UserType\":2}";
-        private const string Approver = "{\"UserId\":4,\"Username\":\"approver@demo.example\",\"Fullname\":\"Ayo Approver\",\"RevenueOffices\":[1],\"UserType\":8}";
         private static readonly Random Random = new Random();
 
         private static ServiceUserInfo User(string json) => JsonConvert.DeserializeObject<ServiceUserInfo>(json);
@@ -422,7 +420,7 @@ namespace CyveNo.Tests.Jobs
             {
                 context.EmployeeAnnualReturns.Add(new EmployeeAnnualReturn
                 {
-                    MerchantId = 1, PeriodID = 3, Year = 2023, Months = 12, TaxAgentReferenceNumber = "DEMOb0000000000000000000000000000001", TaxPayerReferenceNumber = payer.Reference,
+                    MerchantId = 1, PeriodID = 3, Year = 2023, Months = 12, TaxAgentReferenceNumber = "DEMOb0000000000000000000000000000002", TaxPayerReferenceNumber = payer.Reference,
                     Utin = payer.Utin, StaffId = "T" + payer.Utin, Surname = "Tester", Othernames = "Tolu", GrossIncome = 4800000, TaxDeducted = 420000,
                     TransactionId = Guid.NewGuid(), BatchId = Guid.NewGuid().ToString("N"), CreatedDate = DateTime.Now, CreatedBy = "test", RegMode = "TO"
                 });
@@ -438,7 +436,7 @@ namespace CyveNo.Tests.Jobs
             var found = Lookup();
             Assert.True(found.Status);
             Assert.Equal(420000m, found.ResponseObject.TaxPaid);
-            Assert.Equal("Demo Manufacturing Ltd", found.ResponseObject.EmployerName);
+            Assert.Equal("Demo Consulting Services", found.ResponseObject.EmployerName);
             Assert.Single(((CyveNoResponse<List<TaxReturnsEmployeeDetails>>)Content(Controller<AssessmentController>(Officer).GetAllEmployeeReturnInformation(payer.Reference, 2023))).ResponseObject);
         }
 

@@ -16,6 +16,7 @@ using CyveNo.Tests.Web;
 using DevExtreme.AspNet.Data.ResponseModel;
 using GalriNo.Utilities;
 using Xunit;
+using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
@@ -23,8 +24,6 @@ namespace CyveNo.Tests.Jobs
     public class EmployerReturnsTests
     {
         private const string Agent = "DEMOb0000000000000000000000000000001";
-        private const string Validator = "{\"UserId\":3,\"Username\":\"validator@demo.example\",\"Fullname\":\"Vera Validator\",\"RevenueOffices\":[1],\"UserType\":2}";
-        private const string Approver = "{\"UserId\":4,\"Username\":\"approver@demo.example\",\"Fullname\":\"Ayo Approver\",\"RevenueOffices\":[1],\"UserType\":8}";
         private const string MailFolder = "/tmp/cyveno-test-mail";
 
         private static List<T> Rows<T>(IHttpActionResult result) => ((LoadResult)((dynamic)result).Content).data.Cast<T>().ToList();

@@ -10,6 +10,7 @@ using CyveNo.Models;
 using CyveNo.Tests.Web;
 using DevExtreme.AspNet.Data.ResponseModel;
 using Xunit;
+using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
@@ -17,9 +18,6 @@ namespace CyveNo.Tests.Jobs
     public class ObjectionTests
     {
         private readonly string Payer = NewPayer(), Utin;
-        private const string Officer = "{\"UserId\":2,\"Username\":\"officer@demo.example\",\"Fullname\":\"Tunde Officer\",\"RevenueOffices\":[1],\"UserType\":1}";
-        private const string Validator = "{\"UserId\":3,\"Username\":\"validator@demo.example\",\"Fullname\":\"Vera Validator\",\"RevenueOffices\":[1],\"UserType\":2}";
-        private const string Approver = "{\"UserId\":4,\"Username\":\"approver@demo.example\",\"Fullname\":\"Ayo Approver\",\"RevenueOffices\":[1],\"UserType\":8}";
 
         public ObjectionTests() => Utin = Payer.Substring(Payer.Length - 10);
 

@@ -22,15 +22,13 @@ using GalriNo.Utilities;
 using Hangfire;
 using Newtonsoft.Json;
 using Xunit;
+using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
     /// <summary>Section G: tax clearance certificates, each test on a payer of its own with approved 2023-2025 assessments.</summary>
     public class TaxClearanceTests
     {
-        private const string Officer = "{\"UserId\":2,\"Username\":\"officer@demo.example\",\"Fullname\":\"Tunde Officer\",\"RevenueOffices\":[1],\"UserType\":1}";
-        private const string Validator = "{\"UserId\":3,\"Username\":\"validator@demo.example\",\"Fullname\":\"Vera Validator\",\"RevenueOffices\":[1],\"UserType\":2}";
-        private const string Approver = "{\"UserId\":4,\"Username\":\"approver@demo.example\",\"Fullname\":\"Ayo Approver\",\"RevenueOffices\":[1],\"UserType\":8}";
 
         private static string Payer(params int[] years)
         {

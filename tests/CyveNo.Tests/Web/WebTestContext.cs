@@ -13,6 +13,9 @@ namespace CyveNo.Tests.Web
     internal static class WebTestContext
     {
         public const string StaffUser = "{\"UserId\":1,\"Username\":\"admin@demo.example\",\"Fullname\":\"Ada Admin\",\"RevenueOffices\":[1,2,3],\"UserType\":4}";
+        public const string Officer = "{\"UserId\":2,\"Username\":\"officer@demo.example\",\"Fullname\":\"Tunde Officer\",\"RevenueOffices\":[1],\"UserType\":1}";
+        public const string Validator = "{\"UserId\":3,\"Username\":\"validator@demo.example\",\"Fullname\":\"Vera Validator\",\"RevenueOffices\":[1],\"UserType\":2}";
+        public const string Approver = "{\"UserId\":4,\"Username\":\"approver@demo.example\",\"Fullname\":\"Ayo Approver\",\"RevenueOffices\":[1],\"UserType\":8}";
 
         static WebTestContext()
         {
