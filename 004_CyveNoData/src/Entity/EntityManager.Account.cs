@@ -142,15 +142,7 @@ namespace CyveNo.Data.Entity
                     user.PasswordHash = EncryptionHelper.HashPassword(password);
                 }
 
-                user.IsActivationRequired = false;
-                user.IsSetPassword = false;
-                user.AccessFailedCount = 0;
-
-                activation.IsUsed = true;
-                activation.UsedBy = user.Username;
-                activation.UsedDate = DateTime.Now;
-
-                _context.SaveChanges();
+                CompleteActivation(user, activation);
                 response.Status = true;
                 response.StatusMessage = "Your account has been activated successfully. Kindly login to continue.";
             }
@@ -168,6 +160,20 @@ namespace CyveNo.Data.Entity
             }
 
             return response;
+        }
+
+        // The user has a password now and the activation code is spent.
+        private void CompleteActivation(PlatformUser user, UserActivation activation)
+        {
+            user.IsActivationRequired = false;
+            user.IsSetPassword = false;
+            user.AccessFailedCount = 0;
+
+            activation.IsUsed = true;
+            activation.UsedBy = user.Username;
+            activation.UsedDate = DateTime.Now;
+
+            _context.SaveChanges();
         }
 
         public CyveNoResponse UserPasswordChange(long userId, string currentPassword, string newPassword)
@@ -231,15 +237,7 @@ namespace CyveNo.Data.Entity
                 }
 
                 user.PasswordHash = EncryptionHelper.HashPassword(newPassword);
-                user.IsActivationRequired = false;
-                user.IsSetPassword = false;
-                user.AccessFailedCount = 0;
-
-                activation.IsUsed = true;
-                activation.UsedBy = user.Username;
-                activation.UsedDate = DateTime.Now;
-
-                _context.SaveChanges();
+                CompleteActivation(user, activation);
                 response.Status = true;
                 response.StatusMessage = "Your password has been reset successfully. Kindly login with your new password.";
             }
