@@ -38,6 +38,7 @@ namespace CyveNoRemoteServices
                 ["GET "] = registry.List,
                 ["POST api/reg/fetchPayer"] = registry.FetchPayers,
                 ["POST api/reg/fetchAgent"] = registry.FetchAgents,
+                ["POST api/reg/updateRecord"] = registry.UpdateRecord,
                 ["POST Individual"] = c => registry.Portal(c, "ind", false),
                 ["POST Organization"] = c => registry.Portal(c, "org", false),
                 ["POST EditIndReg"] = c => registry.Portal(c, "ind", true),

@@ -5,7 +5,8 @@
 // `Organization`, `EditIndReg`, `EditOrgReg` that Registration/RegistrationRedirect posts to, which take a name,
 // assign a new UTIN (next free number) or edit the record, and post the result back to the caller's ReturnUrl
 // (utin, name, type, message_code, message, transactiontype) as Registration/Confirmation reads it. The root
-// path lists the records by UTIN, name and revenue office (RegistrationExportServiceUrl, the localise pages' list).
+// path lists the records by UTIN, name and revenue office (RegistrationExportServiceUrl, the localise pages' list);
+// `api/reg/updateRecord` changes fields of a record for the central registration procedures of stubs/SqlServer.
 // New and edited records are kept in registry-changes.json in the records folder and read again on start.
 using System;
 using System.Collections.Generic;
@@ -68,6 +69,8 @@ namespace CyveNoRemoteServices
                         PayerUtin = x.Value<string>("PayerUtin"),
                         Name = string.Join(" ", new[] { "Surname", "FirstName", "OtherName" }.Select(f => x.Value<string>(f)).Where(v => !string.IsNullOrEmpty(v))),
                         RevenueOfficeId = x.Value<long?>("RevenueOfficeId"),
+                        JtbTin = x.Value<string>("JtbTin"),
+                        TaxAgentTIN = x.Value<string>("TaxAgentTIN"),
                     }),
                     Agents = _agents.Select(x => new
                     {
@@ -170,15 +173,47 @@ namespace CyveNoRemoteServices
                     record[field] = form.TryGetValue(field, out var value) && value.Trim().Length > 0 ? value.Trim() : null;
                 record["RevenueOfficeId"] = long.TryParse(record.Value<string>("RevenueOfficeId"), out var office) ? office : (long?)null;
 
-                var changes = (JArray)_changes[isPayer ? "Payers" : "Agents"];
-                changes.Where(x => x.Value<string>(utinField) == utin).ToList().ForEach(x => x.Remove());
-                changes.Add(record.DeepClone());
-                _records.Save(ChangesFile, _changes);
+                SaveChange(isPayer, utinField, record);
 
                 var name = string.Join(" ", nameFields.Select(f => record.Value<string>(f)).Where(x => !string.IsNullOrEmpty(x)));
                 Program.WriteHtml(context, 200, PostBack(returnUrl, utin, name, type, "00",
                     edit ? "Registration updated successfully" : "Registration successful", transactionType));
             }
+        }
+
+        /// <summary>Changes fields of a payer's (Type 'ind') or agent's record, as the central registration database's
+        /// procedures do (stubs/SqlServer): {Utin, Type, Fields: {name: value}}; answers StatusCode "00", or "-1" with no
+        /// record of that UTIN.</summary>
+        public void UpdateRecord(HttpListenerContext context)
+        {
+            var request = Program.ReadJson<JObject>(context, m => new { StatusCode = "-1", StatusMessage = m });
+            if (request == null) return;
+
+            var isPayer = request.Value<string>("Type") == "ind";
+            var utinField = isPayer ? "PayerUtin" : "TaxAgentTIN";
+            var utin = request.Value<string>("Utin");
+            lock (_lock)
+            {
+                var record = Find(isPayer ? _payers : _agents, utinField, utin);
+                if (record == null)
+                {
+                    Program.WriteJson(context, 200, new { StatusCode = "-1", StatusMessage = $"No registry record for {utin}" });
+                    return;
+                }
+
+                foreach (var field in ((JObject)request["Fields"]).Properties()) record[field.Name] = field.Value;
+                SaveChange(isPayer, utinField, record);
+            }
+
+            Program.WriteJson(context, 200, new { StatusCode = "00", StatusMessage = $"Registry record {utin} updated" });
+        }
+
+        private void SaveChange(bool isPayer, string utinField, JObject record)
+        {
+            var changes = (JArray)_changes[isPayer ? "Payers" : "Agents"];
+            changes.Where(x => x.Value<string>(utinField) == record.Value<string>(utinField)).ToList().ForEach(x => x.Remove());
+            changes.Add(record.DeepClone());
+            _records.Save(ChangesFile, _changes);
         }
 
         private static JObject Find(List<JObject> list, string utinField, string utin)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Web.Http;
 using System.Web.Http.Results;
 using CyveNo.Controllers;
@@ -15,13 +16,14 @@ using CyveNo.Service.Organisation;
 using CyveNo.Tests.Web;
 using DevExtreme.AspNet.Data.ResponseModel;
 using GalriNo.Utilities;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
     /// <summary>Employer returns (E1–E6), the returns processor (J4) and the PAYE uploads (F1–F3).</summary>
-    public class EmployerReturnsTests
+    public class EmployerReturnsTests : IClassFixture<RemoteServices>
     {
         private const string Agent = "DEMOb0000000000000000000000000000001";
         private const string MailFolder = "/tmp/cyveno-test-mail";
@@ -43,19 +45,16 @@ namespace CyveNo.Tests.Jobs
             return text;
         }
 
-        [Fact]
-        public void Annual_upload_is_processed_mailed_validated_and_rejected_at_approval()
+        /// <summary>An annual upload of the agent's, processed (J4) and listed for validation: its batch.</summary>
+        private static TaxAgentAnnualReturnSummaryViewModel Uploaded(int year, int periodId, params AnnualReturnsTempDto[] rows)
         {
             Directory.CreateDirectory(MailFolder);
             var before = Directory.GetFiles(MailFolder, "*.eml").ToList();
             long summaryId;
             using (var entityManager = new EntityManager("DEMO"))
             {
-                var insert = entityManager.InsertAnnualReturnsTemp(new List<AnnualReturnsTempDto>
-                    {
-                        new AnnualReturnsTempDto { StaffId = "EMP001", Utin = "1000000003", Surname = "Bello", Othernames = "Sade", Months = "12", Income = "3600000", Pension = "288000", TaxDeducted = "300000" },
-                        new AnnualReturnsTempDto { StaffId = "EMP002", Utin = "1000000004", Surname = "Nwosu", Othernames = "Ike", Months = "12", Income = "4800000", Pension = "384000", TaxDeducted = "450000" }
-                    }, Agent, new NameValue<int, int> { Value = 3, Name = 2023 }, new NameValue<long> { Value = 1, Name = "Ada Admin" }, "TO", 1);
+                var insert = entityManager.InsertAnnualReturnsTemp(rows.ToList(), Agent, new NameValue<int, int> { Value = periodId, Name = year },
+                    new NameValue<long> { Value = 1, Name = "Ada Admin" }, "TO", 1);
                 Assert.Equal("Annual Returns Submitted Successfully", insert.StatusMessage);
                 summaryId = insert.ResponseObject;
             }
@@ -64,8 +63,16 @@ namespace CyveNo.Tests.Jobs
             Assert.Contains("Subject: Success! Upload Successful", NewMail(before));
 
             var controller = WebTestContext.Controller<AssessmentController>(Validator);
-            var batch = Rows<TaxAgentAnnualReturnSummaryViewModel>(controller.GetTaxAgentAnnualReturnsForValidation(new DataSourceLoadOptions(), false))
-                .Single(x => x.TaxAgentReferenceNumber == Agent && x.Year == 2023);
+            return Rows<TaxAgentAnnualReturnSummaryViewModel>(controller.GetTaxAgentAnnualReturnsForValidation(new DataSourceLoadOptions(), false))
+                .Single(x => x.TaxAgentReferenceNumber == Agent && x.Year == year);
+        }
+
+        [Fact]
+        public void Annual_upload_is_processed_mailed_validated_and_rejected_at_approval()
+        {
+            var batch = Uploaded(2023, 3,
+                new AnnualReturnsTempDto { StaffId = "EMP001", Utin = "1000000003", Surname = "Bello", Othernames = "Sade", Months = "12", Income = "3600000", Pension = "288000", TaxDeducted = "300000" },
+                new AnnualReturnsTempDto { StaffId = "EMP002", Utin = "1000000004", Surname = "Nwosu", Othernames = "Ike", Months = "12", Income = "4800000", Pension = "384000", TaxDeducted = "450000" });
             Assert.Equal(2, batch.RecordCount);
             Assert.Equal(8400000m, batch.GrossIncome);
 
@@ -74,7 +81,7 @@ namespace CyveNo.Tests.Jobs
             input.BatchId = batch.BatchId;
             Assert.Equal("Transaction Successful", Post(Validator, input).StatusMessage);
 
-            controller = WebTestContext.Controller<AssessmentController>(Approver);
+            var controller = WebTestContext.Controller<AssessmentController>(Approver);
             Assert.Contains(Rows<TaxAgentAnnualReturnSummaryViewModel>(controller.GetTaxAgentAnnualReturnsForValidation(new DataSourceLoadOptions(), true)),
                 x => x.BatchId == batch.BatchId);
 
@@ -86,6 +93,27 @@ namespace CyveNo.Tests.Jobs
             {
                 Assert.Empty(entityManager.GetTaxAgentAnnualReturnsDetails(Agent, 2023).ToList());
             }
+        }
+
+        [Fact]
+        public void Approved_annual_returns_assess_each_employee_and_record_the_employer_in_the_registry()
+        {
+            var employees = new[] { "2100000003", "2100000004" };
+            var batch = Uploaded(2024, 4, employees.Select(utin => new AnnualReturnsTempDto
+                { StaffId = "S" + utin, Utin = utin, Surname = "Staff", Othernames = utin, Months = "12", Income = "3600000", TaxDeducted = "300000" }).ToArray());
+            var input = new AnnualReturnsInputViewModel { Year = 2024, ReferenceNumber = Agent, BatchId = batch.BatchId, Comments = "Checked", Status = true };
+            Assert.Equal("Transaction Successful", Post(Validator, input).StatusMessage);
+            input.IsApproval = true;
+            Assert.Equal("Transaction Successful", Post(Approver, input).StatusMessage);
+
+            var registry = JObject.Parse(new WebClient().DownloadString("http://127.0.0.1:9100/"))["Payers"];
+            using (var context = new CyveNoSuiteDataContext())
+                foreach (var utin in employees)
+                {
+                    var prn = context.TaxPayers.Single(x => x.PayerUtin == utin).TaxPayerReferenceNumber;
+                    Assert.True(context.Assessments.Single(x => x.TaxPayerReferenceNumber == prn && x.AssessmentYear == 2024).IsApproved);
+                    Assert.Equal("2000000001", (string)registry.Single(x => (string)x["PayerUtin"] == utin)["TaxAgentTIN"]);
+                }
         }
 
         [Fact]

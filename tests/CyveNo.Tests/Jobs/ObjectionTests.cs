@@ -127,6 +127,24 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
+        public void Self_service_portal_reads_the_filing_status_and_the_objections()
+        {
+            var controller = WebTestContext.Controller<AssessmentController>();
+            Assert.Equal($"No assessment filed for {Utin} in 2022", controller.GetTaxFilingInfoStatus(Utin, 2022).StatusMessage);
+            Assert.Equal("No record found", controller.GetAssessmentObjections(Payer).StatusMessage);
+
+            var assessment = Approved(2022);
+            var filing = controller.GetTaxFilingInfoStatus(Utin, 2022);
+            Assert.Equal($"Assessment {assessment.AssessmentNo} approved", filing.StatusMessage);
+            Assert.Equal(assessment.CreatedDate, filing.RecordResponseObject.ApprovedDate, TimeSpan.FromSeconds(1));
+
+            Assert.True(Raise(assessment.AssessmentId).Status);
+            var objections = controller.GetAssessmentObjections(Payer).RecordResponseObject;
+            Assert.Equal(1, objections.Summary.TotalCount);
+            Assert.Equal(300000m, objections.Details.Single(x => x.AssessmentId == assessment.AssessmentId).GrossIncome);
+        }
+
+        [Fact]
         public void An_assessment_backing_a_tcc_is_not_offered_and_its_objection_is_not_approved()
         {
             var assessment = Approved(2022);

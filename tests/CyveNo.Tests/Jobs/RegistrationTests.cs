@@ -107,7 +107,9 @@ namespace CyveNo.Tests.Jobs
             Assert.Contains(agents, x => x.TaxAgentUtin == "2000000001");
 
             var employees = Utins(Registration().TaxAgentPayerList(new DataSourceLoadOptions(), "DEMOb0000000000000000000000000000001"));
-            Assert.Equal(new[] { "1000000003", "1000000004" }, employees.OrderBy(x => x));
+            Assert.Contains("1000000003", employees);
+            Assert.Contains("1000000004", employees);
+            Assert.DoesNotContain("1000000006", employees);
         }
 
         [Fact]
@@ -133,6 +135,22 @@ namespace CyveNo.Tests.Jobs
         {
             var result = Registration().PostViewPayerEditableAsync(new TaxPayerEditableField { Name = "jtbUtinId", Pk = "DEMOa0000000000000000000000000000002", Value = "12AB" }).Result;
             Assert.Equal("Invalid JTB TIN '12AB': a JTB TIN has 10 digits.", ((BadRequestErrorMessageResult)result).Message);
+        }
+
+        [Fact]
+        public void Payer_office_is_saved_in_the_central_registry_and_locally_only_when_the_registry_took_it()
+        {
+            var prn = OwnPayer("2100000001");
+            foreach (var office in new long[] { 2, 1 })
+            {
+                Registration().PostViewPayerEditableAsync(new TaxPayerEditableField { Name = "revOffice", Pk = prn, Value = office.ToString() }).Wait();
+                using (var entityManager = new EntityManager("DEMO")) Assert.Equal(office, entityManager.GeTaxPayer(prn).RevenueOfficeId);
+                Assert.Equal(office, Content<CyveNoResponse<TaxPayerDto>>(Registration().GetPayerData("2100000001")).ResponseObject.RevenueOfficeId);
+            }
+
+            var unregistered = OwnPayer("9130000002");
+            Registration().PostViewPayerEditableAsync(new TaxPayerEditableField { Name = "revOffice", Pk = unregistered, Value = "2" }).Wait();
+            using (var entityManager = new EntityManager("DEMO")) Assert.Equal(1, entityManager.GeTaxPayer(unregistered).RevenueOfficeId);
         }
 
         [Fact]

@@ -27,7 +27,7 @@ using static CyveNo.Tests.Web.WebTestContext;
 namespace CyveNo.Tests.Jobs
 {
     /// <summary>Section G: tax clearance certificates, each test on a payer of its own with approved 2023-2025 assessments.</summary>
-    public class TaxClearanceTests
+    public class TaxClearanceTests : IClassFixture<RemoteServices>
     {
 
         private static string Payer(params int[] years)
@@ -270,13 +270,37 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G9_push_to_the_older_cyveno_reports_the_stored_procedure_failure()
+        public void G9_push_sends_an_approved_certificate_to_the_older_cyveno_once()
         {
-            var tccNo = Approved(Payer());
+            var prn = Payer();
+            var tccNo = Approved(prn);
             var pushed = (CyveNoResponse<List<string>>)Body(WebTestContext.Controller<TaxClearanceController>().GetSelectedAsstRefNoToUpdatePayment());
+            Assert.Contains(tccNo, pushed.ResponseObject);
+            Assert.True(Certificate(tccNo).IsDownloadToOldCyveNo);
+            using (var context = new CyveNoSuiteDataContext()) Assert.True(context.TccApplications.Single(x => x.TccNo == tccNo).IsPushed);
+
+            pushed = (CyveNoResponse<List<string>>)Body(WebTestContext.Controller<TaxClearanceController>().GetSelectedAsstRefNoToUpdatePayment());
             Assert.DoesNotContain(tccNo, pushed.ResponseObject);
-            Assert.Contains($"TCC {tccNo} was not sent: ", pushed.StatusMessage);
-            Assert.False(Certificate(tccNo).IsDownloadToOldCyveNo);
+        }
+
+        [Fact]
+        public void G10_status_and_public_check_follow_the_application()
+        {
+            var prn = Payer();
+            var controller = WebTestContext.Controller<TaxClearanceController>();
+            Assert.Equal($"No TCC application found for {prn}", controller.GetTCCInfoStatus(prn).StatusMessage);
+
+            var tccNo = Issued(prn);
+            var status = controller.GetTCCInfoStatus(prn);
+            Assert.Equal("TCC application validated, awaiting approval", status.StatusMessage);
+            Assert.Null(status.RecordResponseObject.ApprovedDate);
+            Assert.Equal("-1", (string)Body(controller.FetchTccDetailsForWebsite(tccNo)).StatusCode);
+
+            Assert.True(Decide(prn, tccNo, true).Status);
+            Assert.Equal($"TCC {tccNo} approved", controller.GetTCCInfoStatus(prn).StatusMessage);
+            var website = Body(controller.FetchTccDetailsForWebsite(tccNo));
+            Assert.Equal("00", (string)website.StatusCode);
+            Assert.Equal(new[] { 2023, 2024, 2025 }, ((IEnumerable<dynamic>)website.RecordResponseObject.PushChildIncomeInfoDl).Select(x => (int)x.TaxYear));
         }
     }
 }

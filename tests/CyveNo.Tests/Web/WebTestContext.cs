@@ -25,6 +25,7 @@ namespace CyveNo.Tests.Web
             System.AppDomain.CurrentDomain.SetData(".appVPath", "/");
             // Jobs the API enqueues are stored, as the site's Hangfire does; no server runs them here.
             Hangfire.GlobalConfiguration.Configuration.UseInMemoryStorage();
+            SqlServerStandIn.StandInModule.Start(System.Configuration.ConfigurationManager.ConnectionStrings["StoredProcedureConStr"].ConnectionString);
         }
 
         public static T Controller<T>(string serviceUser = StaffUser) where T : ApiController, new()
