@@ -600,6 +600,7 @@ namespace CyveNo.Data.Entity
                     
                     _context.SaveChanges();
 
+                    await UpdateAssessmentUploadAndEmailStatus(response.MessageClass.AssessmentNo, response.MessageClass.InvoiceNo, response.MessageClass.Status);
                 }
                 #endregion If MessageClass.Status => Send Mail
             }

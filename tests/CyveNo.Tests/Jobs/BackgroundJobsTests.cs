@@ -63,6 +63,7 @@ namespace CyveNo.Tests.Jobs
             Assert.Contains("chioma@demo.example", mail);
             Assert.Contains("Subject: Notice of Assessment", mail);
             Assert.Contains("filename=\"Assessment Notice 1000000002-2024-91.pdf\"", mail);
+            Assert.Empty(MailsOf(() => new AssessmentPusherService().RunJob()));
         }
     }
 }
