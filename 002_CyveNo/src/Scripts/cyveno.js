@@ -38,7 +38,7 @@ function api(method, url, body, extraHeaders) {
                 if (!r.ok) {
                     var m = data && data.Message ? data.Message : (typeof data === 'string' && data ? data : r.statusText);
                     showMessage('Error ' + r.status, m, false);
-                    throw new Error(m);
+                    return new Promise(function () { }); // the message is shown; the caller's next step doesn't run
                 }
                 return data;
             });

@@ -139,6 +139,23 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
+        public void G2_application_details_show_the_three_years_and_the_queues_reach_the_granted_staff()
+        {
+            var prn = Payer();
+            Assert.True(Apply(prn).Status);
+            var details = (CyveNoResponse<TaxClearanceApplicationDetailsViewModel>)Body(WebTestContext.Controller<TaxClearanceController>(Validator)
+                .GetTaxClearanceValidationDetails(prn, ApplicationId(prn)));
+            Assert.Equal(new[] { 2023, 2024, 2025 }, details.ResponseObject.Assessments.Select(x => x.AssessmentYear).OrderBy(x => x));
+
+            using (var entityManager = new EntityManager("DEMO"))
+            {
+                Assert.Contains(entityManager.GetPendingNotification(3), x => x.NotificationType == TssNotificationTypeEnum.TccApplicationChecker);
+                Validate(prn);
+                Assert.Contains(entityManager.GetPendingNotification(4), x => x.NotificationType == TssNotificationTypeEnum.TccApproval);
+            }
+        }
+
+        [Fact]
         public void G3_approval_approves_and_queues_the_payers_mail_and_the_push()
         {
             var prn = Payer();
