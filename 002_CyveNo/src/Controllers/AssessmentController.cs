@@ -148,6 +148,17 @@ namespace CyveNo.Controllers
         [Route("payer/UploadDocumentTest")]
         public IHttpActionResult UploadDocument([FromBody] List<DocumentUploadDetails> documentDetails)
         {
+            if (!ValidateMerchant())
+            {
+                return BadRequest("Invalid parameters");
+            }
+
+            serviceUserInfo = GetServiceUserInfo;
+            if (serviceUserInfo == null)
+            {
+                return BadRequest("Invalid parameters type");
+            }
+
             if (documentDetails is not null)
             {
                 var result = ManageUploadedDocuments(Guid.NewGuid(), documentDetails);
@@ -228,7 +239,7 @@ namespace CyveNo.Controllers
                 foreach (var details in fileUploadDetails)
                 {
                     var SupportDocument = details.SupportDocument;
-                    if (SupportDocument != null && details.SupportDocument.FileBytesArray.Length >= 0)
+                    if (SupportDocument?.FileBytesArray != null && SupportDocument.FileBytesArray.Length > 0)
                     {
                         var uploadedFileName = SupportDocument.FileName;
                         if (!uploadedFileName.IsNullOrWhiteSpace())
@@ -1100,7 +1111,7 @@ namespace CyveNo.Controllers
             foreach (var details in domainFileDetails)
             {
                 var postedFile = HttpContext.Current.Request.Files[details];
-                if (postedFile != null && postedFile.ContentLength >= 0)
+                if (postedFile != null && postedFile.ContentLength > 0)
                 {
                     var uploadedFileName = postedFile.FileName;
                     if (!uploadedFileName.IsNullOrWhiteSpace())
@@ -1196,7 +1207,7 @@ namespace CyveNo.Controllers
             foreach (var details in domainFileDetails)
             {
                 ResponseWithFile postedFile = details;
-                if (postedFile != null && postedFile.Length >= 0)
+                if (postedFile != null && postedFile.Length > 0)
                 {
                     var uploadedFileName = postedFile.FileName;
                     if (!uploadedFileName.IsNullOrWhiteSpace())
