@@ -74,7 +74,7 @@ namespace CyveNo.Controllers
                 _entityManager = new EntityManager(_merchantCode);
             }
 
-            return _merchantCode.IsNotNullOrWhiteSpace();
+            return _merchantCode.IsNotNullOrWhiteSpace() && _entityManager != null;
         }
 
         protected ServiceUserInfo GetServiceUserInfo
