@@ -293,7 +293,7 @@ namespace CyveNo.Controllers
 
             var httpRequest = HttpContext.Current.Request;
             var uploadedImage = httpRequest.Files["PK_UploadedImage"];
-            if (uploadedImage == null || uploadedImage.ContentLength < 0)
+            if (uploadedImage == null || uploadedImage.ContentLength <= 0)
             {
                 return BadRequest("No parameter found!");
             }
@@ -350,7 +350,7 @@ namespace CyveNo.Controllers
             var httpRequest = HttpContext.Current.Request;
             var uploadedImage = httpRequest.Files["PK_UploadedImage"];
 
-            if (uploadedImage == null || uploadedImage.ContentLength < 0)
+            if (uploadedImage == null || uploadedImage.ContentLength <= 0)
             {
                 return BadRequest("No Image parameter found!");
             }
