@@ -462,13 +462,16 @@ namespace CyveNo.Controllers
             var response =_entityManager.PostTaxCertificatesForApproval(tccs);
             if (response.Status)
             {
-                var hasAlreadyApproved = tccs.Select(y => y.ApprovalStatus == true).FirstOrDefault();
+                var approvedTccs = tccs.Where(y => y.ApprovalStatus == true).ToList();
+                var hasAlreadyApproved = approvedTccs.Any();
                 if (hasAlreadyApproved)
                 {
                     var assessmentRepositoryBaseUrl = $"{_entityManager.GetMerchantLocalSettingValue(MerchantLocalSettingEnum.PayerPortalBaseUrl).EnsureEndsWith('/')}{PageRedirectionUrl.GetTccInPdfFormat}";
-                    var jobId = BackgroundJob.Enqueue<TaxCertificateService>(x => x.SendTaxCertificateMultipleRecipientAsync(_merchantCode, tccs.Select(y => new NameValue(y.TaxPayerReferenceNumber, y.TccNo)).ToList(), assessmentRepositoryBaseUrl));
+                    var recipients = approvedTccs.Select(y => new NameValue(y.TaxPayerReferenceNumber, y.TccNo)).ToList();
+                    var approvedTccNos = approvedTccs.Select(y => y.TccNo).ToList();
+                    var jobId = BackgroundJob.Enqueue<TaxCertificateService>(x => x.SendTaxCertificateMultipleRecipientAsync(_merchantCode, recipients, assessmentRepositoryBaseUrl));
 
-                    var jobId2 = BackgroundJob.Enqueue<AssessmentPusherService>(x => x.PushAppTccOnline(tccs.Select(y => y.TccNo)));
+                    var jobId2 = BackgroundJob.Enqueue<AssessmentPusherService>(x => x.PushAppTccOnline(approvedTccNos));
                     CyveNoLog.Log.InfoFormat("Push Approved Tcc Online Job ID = {jobId}", jobId2);
                 }
             }
@@ -823,6 +826,7 @@ namespace CyveNo.Controllers
                 catch (Exception ex)
                 {
                     Console.WriteLine($"Error downloading PDF: {ex.Message}");
+                    throw;
                 }
             }
         }

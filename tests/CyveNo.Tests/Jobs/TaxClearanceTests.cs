@@ -176,8 +176,18 @@ namespace CyveNo.Tests.Jobs
             var tccNo = Issued(prn);
             Assert.Equal("Inconsistent record count. Please reload the page and try again.", Decide(Payer(), tccNo, true).StatusMessage);
 
-            Assert.True(Decide(prn, tccNo, false).Status);
+            // Refused first in a batch, it still lets the batch's approved certificate reach its payer.
+            var other = Payer();
+            var otherTccNo = Issued(other);
+            var queued = JobStorage.Current.GetMonitoringApi().EnqueuedCount("default");
+            Assert.True(Body(WebTestContext.Controller<TaxClearanceController>(Approver).PostTaxClearancesForApproval(new List<TccApprovalDetails>
+            {
+                new TccApprovalDetails { TccNo = tccNo, TaxPayerReferenceNumber = prn, ApprovalStatus = false, ApprovedBy = "Ayo Approver" },
+                new TccApprovalDetails { TccNo = otherTccNo, TaxPayerReferenceNumber = other, ApprovalStatus = true, ApprovedBy = "Ayo Approver" }
+            })).Status);
+            Assert.Equal(queued + 2, JobStorage.Current.GetMonitoringApi().EnqueuedCount("default"));
             Assert.True(Certificate(tccNo).IsDeleted);
+            Assert.True(Certificate(otherTccNo).IsApproved);
             var again = await WebTestContext.Controller<TaxClearanceController>(Officer).TaxClearanceRequirementValidation(prn, 5);
             Assert.True((bool)Body(again).Status);
         }
