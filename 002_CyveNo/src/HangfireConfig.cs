@@ -76,7 +76,8 @@ namespace CyveNo
         {
             public bool Authorize(DashboardContext context)
             {
-                return true;
+                var user = HttpContext.Current != null ? HttpContext.Current.User : null;
+                return user != null && user.Identity != null && user.Identity.IsAuthenticated;
             }
         }
        
