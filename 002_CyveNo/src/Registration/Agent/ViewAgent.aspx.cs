@@ -38,7 +38,7 @@ namespace CyveNo.Registration.Agent
 
         protected void LoadAgentFromServer()
         {
-            _agentBasic = _entityManager.GetTaxAgentBasicInfo(GetPayerReferenceNumber) ?? new TaxAgentBasicInfoDto();
+            _agentBasic = _entityManager.GetTaxAgentBasicInfo(GetPayerReferenceNumber);
 
             if (_agentBasic == null) { return; }
 
