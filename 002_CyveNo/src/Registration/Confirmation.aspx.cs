@@ -256,7 +256,7 @@ namespace CyveNo.Registration
             var userObj = UserDetail;
 
             CyveNoLog.Log.Info(userObj);
-            if (userObj == null || userObj.PayerUtin.IsNullOrWhiteSpace())
+            if (userObj == null || userObj.PayerUtin.IsNullOrWhiteSpace() || userObj.PayerType == null)
             {
                 ShowMessage("Page Error", "Unable to retrieve user information", false);
                 return;
@@ -317,6 +317,7 @@ namespace CyveNo.Registration
             catch (Exception exception)
             {
                 CyveNoLog.LogException(exception);
+                ShowMessage("Transaction Not Sucessful", "Unable to complete registration", false);
             }
 
             return result;
@@ -362,6 +363,7 @@ namespace CyveNo.Registration
             catch (Exception exception)
             {
                 CyveNoLog.LogException(exception);
+                ShowMessage("Transaction Not Sucessful", "Unable to complete registration", false);
             }
 
             return result;
