@@ -253,6 +253,12 @@ namespace CyveNo.TaxReturns.Organisation.Annual
                 return null;
             }
 
+            string extension = Path.GetExtension(file.FileName)?.ToLowerInvariant();
+            if (extension != ".xls" && extension != ".xlsx")
+            {
+                throw new InvalidOperationException("Only Excel files (.xls, .xlsx) can be uploaded");
+            }
+
             string serverPath = Server
                 .MapPath($"{CyveNoConfigs.DocumentTemplate.UploadEmployeeAnnualReturns}")
                 .EnsureEndsWith('/');
