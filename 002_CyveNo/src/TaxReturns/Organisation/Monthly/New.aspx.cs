@@ -82,6 +82,11 @@ namespace CyveNo.TaxReturns.Organisation.Monthly
                     return;
                 }
                 var uploadedFileName = UploadExcel(file);
+                if (uploadedFileName == null)
+                {
+                    this.ShowMessage("Only Excel files (.xls, .xlsx) can be uploaded", false);
+                    return;
+                }
                 var excelMonthlyReturns = new ExcelClassManager(uploadedFileName).TransformImportMonthlyReturnsTemp();
                 if (!excelMonthlyReturns.Any())
                 {
@@ -135,7 +140,8 @@ namespace CyveNo.TaxReturns.Organisation.Monthly
 
         private string UploadExcel(HttpPostedFile file)
         {
-            if (file.ContentLength <= 0)
+            var extension = Path.GetExtension(file.FileName);
+            if (file.ContentLength <= 0 || (!string.Equals(extension, ".xls", StringComparison.OrdinalIgnoreCase) && !string.Equals(extension, ".xlsx", StringComparison.OrdinalIgnoreCase)))
             {
                 return null;
             }
