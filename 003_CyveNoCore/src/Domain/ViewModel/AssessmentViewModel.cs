@@ -55,7 +55,7 @@ namespace CyveNo.Core.Domain.ViewModel
 		public string OrganisationName { get; set; }
 		public string OfficeName { get; set; }
 
-		public bool IsTaxPaid => Math.Round(NetPayable.Value) >= 0;
+		public bool IsTaxPaid => NetPayable.HasValue && Math.Round(NetPayable.Value) >= 0;
 
 		public string TaxPaidStatus => NetPayable == null
 			? "Not Paid"
