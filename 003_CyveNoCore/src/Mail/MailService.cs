@@ -26,9 +26,11 @@ namespace CyveNo.Core.Mail
         {
             // Each call makes its own client and message, so no SMTP state carries over between
             // sends.
-            SmtpClient smtp = GetSmtpClient();
-            MailMessage mailMessage = GetMailMessage(emailConent);
-            smtp.Send(mailMessage);
+            using (SmtpClient smtp = GetSmtpClient())
+            using (MailMessage mailMessage = GetMailMessage(emailConent))
+            {
+                smtp.Send(mailMessage);
+            }
         }
 
         public void Send<TEntity, TModel>(TEntity emailConent, string templateFilePath, TModel model) where TEntity : IEmailContent
