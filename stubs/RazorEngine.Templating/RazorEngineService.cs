@@ -11,7 +11,7 @@ using RazorEngine.Configuration;
 
 namespace RazorEngine.Templating
 {
-    public class RazorEngineService
+    public class RazorEngineService : IDisposable
     {
         private readonly TemplateService _templateService =
             new TemplateService(new TemplateServiceConfiguration { CompilerServiceFactory = new CompilerServiceFactory() });
@@ -28,6 +28,11 @@ namespace RazorEngine.Templating
         {
             _templateService.Compile(templateSource, modelType, name);
             return _templateService.Run(name, model, null);
+        }
+
+        public void Dispose()
+        {
+            _templateService.Dispose();
         }
 
         private class CompilerServiceFactory : ICompilerServiceFactory

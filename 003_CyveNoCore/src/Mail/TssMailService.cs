@@ -3,8 +3,8 @@
  * sender taken from the settings given to the constructor. Every public Send path ends in TrySend.
  * TrySend creates a fresh client, cleans the subject, names, addresses and attachment names
  * through SafeHeader and its helpers, then sends through the first configured server. The template
- * overload first renders a Razor template file into the Body. Send failures come back as false
- * rather than as exceptions, and Send ignores that result. InitialiseEmailService sets the
+ * overload first renders a Razor template file into the Body. TrySend reports send failures as
+ * false; Send lets send exceptions reach the caller. InitialiseEmailService sets the
  * process-wide MailBee license key.
  */
 using System;
@@ -34,12 +34,11 @@ namespace CyveNo.Core.Mail
         }
 
         /// <summary>
-        /// The bool from TrySend is discarded, so a caller of Send cannot tell whether the message
-        /// went out.
+        /// Exceptions raised while sending are passed on to the caller of Send.
         /// </summary>
         public void Send<TEntity>(TEntity emailContent) where TEntity : IEmailContent
         {
-            TrySend<TEntity>(emailContent);
+            TrySend<TEntity>(emailContent, true);
         }
 
         /// <summary>
@@ -48,6 +47,11 @@ namespace CyveNo.Core.Mail
         /// gives false.
         /// </summary>
         public bool TrySend<TEntity>(TEntity emailContent) where TEntity : IEmailContent
+        {
+            return TrySend<TEntity>(emailContent, false);
+        }
+
+        private bool TrySend<TEntity>(TEntity emailContent, bool rethrow) where TEntity : IEmailContent
         {
             try
             {
@@ -157,10 +161,10 @@ namespace CyveNo.Core.Mail
 
                 return true;
             }
-            catch
+            catch (Exception) when (!rethrow)
             {
-                // Any exception, whether from the server connection, the MailBee calls or address
-                // handling, is swallowed here with no detail kept.
+                // Unless rethrow is set, any exception, whether from the server connection, the
+                // MailBee calls or address handling, is swallowed here with no detail kept.
                 return false;
             }
         }
@@ -308,7 +312,7 @@ namespace CyveNo.Core.Mail
         /// </summary>
         public void Send<TEntity, TModel>(TEntity emailConent, string templateFilePath, TModel model) where TEntity : IEmailContent
         {
-            var service = RazorEngineService.Create();
+            using var service = RazorEngineService.Create();
             string content = FileHelper.GetContent(templateFilePath);
             string output = service.RunCompile(content, "template", typeof(TModel), model);
             emailConent.Body = output;
