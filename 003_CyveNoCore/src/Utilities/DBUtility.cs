@@ -30,11 +30,17 @@ namespace CyveNo.Core.Utilities
             DataSet objDataSet = new DataSet();
             SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(cmdSqlQuery);
             sqlConnection.Open();
-            // A CommandTimeout of 0 means no time limit. It is set before Fill, which is where the
-            // command actually runs, so long-running procedures are not cut off.
-            cmdSqlQuery.CommandTimeout = 0;
-            sqlDataAdapter.Fill(objDataSet);
-            sqlConnection.Close();
+            try
+            {
+                // A CommandTimeout of 0 means no time limit. It is set before Fill, which is where the
+                // command actually runs, so long-running procedures are not cut off.
+                cmdSqlQuery.CommandTimeout = 0;
+                sqlDataAdapter.Fill(objDataSet);
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
             // Only the first result set is returned. If the command yields no result set, Tables
             // is empty and this index throws.
             return objDataSet.Tables[0];
@@ -53,9 +59,15 @@ namespace CyveNo.Core.Utilities
             DataSet objDataSet = new DataSet();
             SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(cmdSqlQuery);
             sqlConnection.Open();
-            cmdSqlQuery.CommandTimeout = 0;
-            sqlDataAdapter.Fill(objDataSet);
-            sqlConnection.Close();
+            try
+            {
+                cmdSqlQuery.CommandTimeout = 0;
+                sqlDataAdapter.Fill(objDataSet);
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
             // A procedure or batch that returns several result sets fills one table per set, in
             // the order they were returned.
             return objDataSet;
@@ -71,11 +83,18 @@ namespace CyveNo.Core.Utilities
             SqlConnection sqlConnection = new SqlConnection(connectionString);
             cmdSqlQuery.Connection = sqlConnection;
             sqlConnection.Open();
-            cmdSqlQuery.CommandTimeout = 0;
-            // For inserts, updates and deletes, ExecuteNonQuery returns the number of affected
-            // rows. For other statements it returns -1.
-            int i = cmdSqlQuery.ExecuteNonQuery();
-            sqlConnection.Close();
+            int i;
+            try
+            {
+                cmdSqlQuery.CommandTimeout = 0;
+                // For inserts, updates and deletes, ExecuteNonQuery returns the number of affected
+                // rows. For other statements it returns -1.
+                i = cmdSqlQuery.ExecuteNonQuery();
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
 
             return i;
         }
@@ -89,10 +108,16 @@ namespace CyveNo.Core.Utilities
             SqlConnection sqlConnection = new SqlConnection(connectionString);
             cmdSqlQuery.Connection = sqlConnection;
             sqlConnection.Open();
-            cmdSqlQuery.CommandTimeout = 0;
-            // This works the same as ExecuteSqlCommand, but the affected-row count is discarded.
-            cmdSqlQuery.ExecuteNonQuery();
-            sqlConnection.Close();            
+            try
+            {
+                cmdSqlQuery.CommandTimeout = 0;
+                // This works the same as ExecuteSqlCommand, but the affected-row count is discarded.
+                cmdSqlQuery.ExecuteNonQuery();
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
         }
     }
 }
