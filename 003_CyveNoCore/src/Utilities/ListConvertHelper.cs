@@ -125,8 +125,8 @@ namespace CyveNo.Core.Utilities
         }
 
         /// <summary>
-        /// Builds an empty table named after T. Unlike ConvertTo, it uses property types unchanged,
-        /// without unwrapping Nullable.
+        /// Builds an empty table named after T. Like ConvertTo, it unwraps Nullable&lt;X&gt;
+        /// property types to X.
         /// </summary>
         public static DataTable CreateTable<T>()
         {
@@ -136,7 +136,7 @@ namespace CyveNo.Core.Utilities
 
             foreach (PropertyDescriptor prop in properties)
             {
-                table.Columns.Add(prop.Name, prop.PropertyType);
+                table.Columns.Add(prop.Name, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
             }
 
             // Create a DataTable and return.
