@@ -159,7 +159,7 @@ namespace CyveNo.Data.Entity
                     balances.Add(generalLedger.TaxPayerReferenceNumber, generalLedger.Balance);
                 }
 
-                generalLedger.Remarks = generalLedgerDto.Remarks;
+                generalLedger.Remarks = generalLedgerDto.Remarks ?? generalLedger.Remarks;
                 generalLedger.CreatedBy = generalLedgerDto.CreatedBy;
                 generalLedger.CreatedDate = generalLedgerDto.CreatedDate;
                 gelLedgers.Add(generalLedger);
@@ -319,7 +319,10 @@ namespace CyveNo.Data.Entity
                 }
                 else
                 {
-                    var lastLedger = context.GetLastGeneralLedgerTransaction(taxAgentLedgerDto.MerchantId, taxAgentLedgerDto.TaxAgentReferenceNumber);
+                    var lastLedger = context.TaxAgentLedgers.Where(
+                            x => x.MerchantId == taxAgentLedgerDto.MerchantId && x.TaxAgentReferenceNumber == taxAgentLedgerDto.TaxAgentReferenceNumber)
+                        .OrderByDescending(x => x.LedgerId)
+                        .FirstOrDefault();
 
                     if (lastLedger != null) balance = lastLedger.Balance;
                 }
@@ -460,7 +463,7 @@ namespace CyveNo.Data.Entity
             var taxPayerTccApplication = context.TccApplications.FirstOrDefault(x => x.TccApplicationId == tccApplicationId && x.IsApproved == true);
             if (taxPayerTccApplication != null)
             {
-                var validAssessmentsList = context.Assessments.Where(x => x.TaxPayerReferenceNumber == taxPayerTccApplication.TaxPayerReferenceNumber).ToList().OrderByDescending(x => x.AssessmentDate).Take(3);
+                var validAssessmentsList = context.Assessments.Where(x => x.TaxPayerReferenceNumber == taxPayerTccApplication.TaxPayerReferenceNumber && x.IsDeleted != true).ToList().OrderByDescending(x => x.AssessmentDate).Take(3);
                 foreach (var item in validAssessmentsList)
                 {
                     #region NotSelfEmployed

@@ -56,6 +56,15 @@ namespace CyveNo.Tests.Jobs
                 Assert.False(context.PaymentNormalisations.Any(x => x.PaymentReferenceNumber == oldRef));
             }
 
+            // A later payment of the agent's carries the agent's balance on.
+            await WebTestContext.Controller<CollectionController>(null).GetCollectionRecords(new PaymentNotificationRequest
+                { MerchantCode = "DEMO", Payments = new List<CollectionReportDto> { Payment("2000000002", DateTime.Today.AddMonths(-1), 5000m) } });
+            using (var context = new CyveNoSuiteDataContext())
+            {
+                var agentLedger = context.TaxAgentLedgers.Where(x => x.TaxAgentReferenceNumber == Agent).OrderBy(x => x.LedgerId).ToList();
+                Assert.Equal(agentLedger.Sum(x => x.Credit.GetValueOrDefault() - x.Debit.GetValueOrDefault()), agentLedger.Last().Balance);
+            }
+
             var paid = Rows<PaymentNormDto>(WebTestContext.Controller<CollectionController>().GetCollectionByUtin(new DataSourceLoadOptions(), true, Payer));
             Assert.Equal(40000m, paid.Single(x => x.PaymentReferenceNumber == payerRef).Amount);
             Assert.DoesNotContain(paid, x => x.PaymentReferenceNumber == agentRef);
