@@ -298,7 +298,7 @@ namespace CyveNo.Data.Entity
                 var period = context.GetCurrentFiscalYear(input.PeriodID);
                 var expiryDate = period.EndPeriod;
                 var taxYear = period.TaxYear + 1;
-                var issuedDateString = $"{taxYear}-{DateTime.Now.Month}-{DateTime.Now.Day}";
+                var issuedDateString = $"{taxYear}-{DateTime.Now.Month}-{Math.Min(DateTime.Now.Day, DateTime.DaysInMonth(Convert.ToInt32(taxYear), DateTime.Now.Month))}";
                 var tcc = new TaxCertificate()
                 {
                     MerchantId = merchantId,
