@@ -40,7 +40,7 @@ namespace CyveNo.Data.Entity
                     var calculatedAmount = 0.00m;
                     if (annualReturnCertificate.TaxDeducted.RoundUp(0) > assessment.AssessmentAmount.RoundUp(0))
                     {
-                        calculatedAmount = annualReturnCertificate.TaxDeducted.RoundUp(0) - assessment.AssessmentAmount.RoundUp(0);
+                        calculatedAmount = 0.00m;
                     }
                     else if (annualReturnCertificate.TaxDeducted.RoundUp(0) <= assessment.AssessmentAmount.RoundUp(0)) 
                     {
