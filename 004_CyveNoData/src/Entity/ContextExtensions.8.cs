@@ -44,7 +44,7 @@ namespace CyveNo.Data.Entity
                 result.AddRange(existingPayers);
             }
 
-            var nonExistingPayers = payers.Where(x => !existingPayers.Select(y => y.PayerUtin).Contains(x.PayerUtin)).ToList();
+            var nonExistingPayers = payers.Where(x => !existingPayers.Select(y => y.PayerUtin).Contains(x.PayerUtin?.Trim())).ToList();
 
             if (nonExistingPayers.Any())
             {
@@ -101,7 +101,7 @@ namespace CyveNo.Data.Entity
         {
             foreach (var taxPayer in taxPayers)
             {
-                var payer = payers.FirstOrDefault(x => x.PayerUtin == taxPayer.PayerUtin);
+                var payer = payers.FirstOrDefault(x => x.PayerUtin?.Trim() == taxPayer.PayerUtin);
 
                 if (payer != null)
                 {
@@ -157,7 +157,7 @@ namespace CyveNo.Data.Entity
                 result.AddRange(existingPayers);
             }
 
-            var nonExistingPayers = payers.Where(x => !existingPayers.Select(y => y.PayerUtin).Contains(x.PayerUtin)).ToList();
+            var nonExistingPayers = payers.Where(x => !existingPayers.Select(y => y.PayerUtin).Contains(x.PayerUtin?.Trim())).ToList();
 
             if (nonExistingPayers.Any())
             {
@@ -209,7 +209,7 @@ namespace CyveNo.Data.Entity
         {
             foreach (var taxPayer in taxPayers)
             {
-                var payer = payers.FirstOrDefault(x => x.PayerUtin == taxPayer.PayerUtin);
+                var payer = payers.FirstOrDefault(x => x.PayerUtin?.Trim() == taxPayer.PayerUtin);
 
                 if (payer != null)
                 {
@@ -220,7 +220,7 @@ namespace CyveNo.Data.Entity
                     taxPayer.Email = payer.Email?.ToLower();
                     taxPayer.PhoneNo = payer.PhoneNo;
                     taxPayer.Occupation = payer.Occupation;
-                    taxPayer.RevenueOfficeId = taxPayer.RevenueOfficeId;
+                    taxPayer.RevenueOfficeId = payer.RevenueOfficeId;
                     taxPayer.CountryCode = payer.CountryCode;
                     taxPayer.Address = taxPayer.Address ?? new Address();
                     taxPayer.Address.AddressLine1 = payer.AddressLine1;
@@ -248,7 +248,7 @@ namespace CyveNo.Data.Entity
                 result.AddRange(existingAgents);
             }
 
-            var nonExistingAgents = agents.Where(x => !existingAgents.Select(y => y.TaxAgentUtin).Contains(x.TaxAgentTIN)).ToList();
+            var nonExistingAgents = agents.Where(x => !existingAgents.Select(y => y.TaxAgentUtin).Contains(x.TaxAgentTIN?.Trim())).ToList();
 
             if (nonExistingAgents.Any())
             {
