@@ -16,7 +16,7 @@ namespace CyveNo.Data.Entity
         {
             foreach (var taxAgent in taxAgents)
             {
-                var agent = agents.FirstOrDefault(x => x.TaxAgentTIN == taxAgent.TaxAgentUtin);
+                var agent = agents.FirstOrDefault(x => x.TaxAgentTIN?.Trim() == taxAgent.TaxAgentUtin);
 
                 if (agent != null)
                 {
@@ -65,7 +65,7 @@ namespace CyveNo.Data.Entity
                 UpdateToTaxAgents(existingAgents, agents);
                 taxAgents.AddRange(existingAgents);
             }
-            var newAgents = agents.Where(x => !existingAgents.Select(y => y.TaxAgentUtin).Contains(x.TaxAgentUtin)).ToList();
+            var newAgents = agents.Where(x => !existingAgents.Select(y => y.TaxAgentUtin).Contains(x.TaxAgentUtin?.Trim())).ToList();
             if (newAgents.Any())
             {
                 var _newAgents = newAgents.MapToTaxAgents(merchant, createdBy);
@@ -124,7 +124,7 @@ namespace CyveNo.Data.Entity
         {
             foreach (var taxAgent in taxAgents)
             {
-                var agent = agents.FirstOrDefault(x => x.TaxAgentUtin == taxAgent.TaxAgentUtin);
+                var agent = agents.FirstOrDefault(x => x.TaxAgentUtin?.Trim() == taxAgent.TaxAgentUtin);
 
                 if (agent != null)
                 {
@@ -134,7 +134,7 @@ namespace CyveNo.Data.Entity
                     taxAgent.PhoneNo = agent.MobileLine.NullIfEmptyOrWhiteSpace();
                     taxAgent.OfficeLandLine = agent.LandLine.NullIfEmptyOrWhiteSpace();
                     taxAgent.Email = agent.Email.NullIfEmptyOrWhiteSpace();
-                    taxAgent.BusinessTypeId = agent.BusinessClassId;
+                    taxAgent.BusinessTypeId = agent.BusinessSubClassId;
                     taxAgent.RevenueOfficeId = agent.RevenueOfficeId;
                     var address = taxAgent.Address ?? new Address();
                     address.AddressLine1 = agent.Address1.NullIfEmptyOrWhiteSpace();
