@@ -26,12 +26,17 @@ namespace CyveNo.Data.Entity
 
             var assessmentPyamentMappings = new List<AssessmentPaymentMapping>();
 
-            var max = payerPayments.OrderBy(x => x.PaymentDate.Year).Take(1).Last();
+            var max = payerPayments.OrderByDescending(x => x.PaymentDate.Year).Take(1).Last();
 
             int thisYear = max.PaymentDate.Year;
             int yearBefore = thisYear - 1;
 
             var _assessmentListA = context.GetAllValidAssessmentsForTccProcessing(merchantId, taxPayerReferenceNumber).ToList();
+            if (!_assessmentListA.Any())
+            {
+                cyveNoResult.StatusMessage = "No valid assessments found :: " + taxPayerReferenceNumber;
+                return cyveNoResult;
+            }
 
             var assessmentsByDateAsc = _assessmentListA.OrderBy(x => x.AssessmentYear);
             var assessmentsByDateDesc = _assessmentListA.OrderByDescending(x => x.AssessmentYear);
@@ -39,7 +44,7 @@ namespace CyveNo.Data.Entity
             var preceedingAssessment = context.GetPreceedingAssessment(merchantId, taxPayerReferenceNumber, targetYear).ToList();
 
 
-            if (preceedingAssessment == null)
+            if (preceedingAssessment == null || preceedingAssessment.Count == 0)
             {
                 foreach (var paymentDto in payerPayments.Where(x => x.Amount > 0).OrderBy(x => x.PaymentDate))
                 {
@@ -72,8 +77,11 @@ namespace CyveNo.Data.Entity
                         {
                             if (DateTime.Today.Year - 3 <= paymentDto.PaymentDate.Year)
                             {
-                                var ogPayment = context.PaymentNormalisations.Where(x => x.TaxPayerReferenceNumber == taxPayerReferenceNumber && x.MerchantId == merchantId && x.PaymentDate.Year == paymentDto.PaymentDate.Year).ToList().FirstOrDefault();
-                                ogPayment.AmountUsed = 0m;
+                                var ogPayment = context.PaymentNormalisations.Where(x => x.TaxPayerReferenceNumber == taxPayerReferenceNumber && x.MerchantId == merchantId && x.PaymentReferenceNumber == paymentDto.PaymentReferenceNumber).ToList().FirstOrDefault();
+                                if (ogPayment != null)
+                                {
+                                    ogPayment.AmountUsed = 0m;
+                                }
                                 context.SaveChanges();
                                 cyveNoResult.Status = true;
                             }
