@@ -238,7 +238,7 @@ namespace CyveNo.Data.Entity
             if (merchant.IsUserPlatformRelations)
             {
                 return _context.TccApplications
-                .Where(x => x.MerchantId == _merchant.MerchantId && x.IsValid
+                .Where(x => x.MerchantId == _merchant.MerchantId && x.IsValid && x.UserId.HasValue && userlist.Contains(x.UserId.Value)
                     && revenueOffices.Contains(x.TaxPayer.RevenueOfficeId.Value) && x.IsValidated == null
                     && x.TccApprovalDetails.All(y => y.UserId != userInfo.UserId))
                 .MapToTaxClearanceApplicationViewModels();
@@ -327,7 +327,7 @@ namespace CyveNo.Data.Entity
             else
             {
                 tccViewModels = _context.TccApplications
-               .Where(x => x.MerchantId == _merchant.MerchantId && x.TaxPayerReferenceNumber == taxPayerReferenceNumber)
+               .Where(x => x.MerchantId == _merchant.MerchantId && x.ApplicationNo == applicationNo && x.TaxPayerReferenceNumber == taxPayerReferenceNumber)
                .MapToTaxClearanceApplicationViewModels().ToList();
 
             }
