@@ -59,6 +59,12 @@ namespace CyveNo.Data.Entity
                 ass.TotalIncome = groundTruthValue > 0 ? groundTruthValue : ass.GrossIncome;
             }
 
+            if (!availableValidAssessments.Any())
+            {
+                response.StatusMessage = "No valid assessment available for the application period";
+                return response;
+            }
+
             var leastYear = availableValidAssessments.Select(x => x.AssessmentYear).OrderBy(x => x).First();
             var payments = _context.PaymentNormalisations.Where(x => x.MerchantId == _merchant.MerchantId
                                                                     && x.TaxPayerReferenceNumber == taxPayerReferenceNumber
@@ -238,7 +244,7 @@ namespace CyveNo.Data.Entity
         public async Task<ResponseData<GenerateInvoiceResponse>> PostAssessmentForPaymentCodeAsync()
         {
             ResponseData<GenerateInvoiceResponse> response = new ResponseData<GenerateInvoiceResponse>();
-            var newAssessments = _context.Assessments.Where(x => x.IsValid && x.IsApproved == true && x.IsUploaded == false);
+            var newAssessments = _context.Assessments.Where(x => x.IsValid && x.IsApproved == true && x.IsUploaded == false).ToList();
 
             foreach (var xdesc in newAssessments)
             {
@@ -250,6 +256,8 @@ namespace CyveNo.Data.Entity
                     {
                         response.Status = true;
                         response.StatusMessage = "Transaction Completed";
+                        xdesc.IsUploaded = true;
+                        _context.SaveChanges();
                     }
                     else
                     {
@@ -281,7 +289,7 @@ namespace CyveNo.Data.Entity
             MemoryStream strm = new MemoryStream();
             var dbassessment = _context.Assessments.SingleOrDefault(x => x.AssessmentNo == assessmentRefNo);
 
-            var assessmentIncomeSource = _context.GetAssessmentIncomeSourceByAssessmentId(dbassessment.AssessmentId);
+            var assessmentIncomeSource = dbassessment == null ? null : _context.GetAssessmentIncomeSourceByAssessmentId(dbassessment.AssessmentId);
 
             var mailTemplateHelper = new TaxPayerTemplateReader();
             string headerImagePath = mailTemplateHelper.GetServicePath
@@ -428,7 +436,7 @@ namespace CyveNo.Data.Entity
 
                     _context.SaveChanges();
 
-                    UpdateAssessmentUploadAndEmailStatus(response.MessageClass.AssessmentNo, response.MessageClass.InvoiceNo, response.MessageClass.Status);
+                    await UpdateAssessmentUploadAndEmailStatus(response.MessageClass.AssessmentNo, response.MessageClass.InvoiceNo, response.MessageClass.Status);
 
                 }
                 #endregion If MessageClass.Status => Send Mail
@@ -436,7 +444,7 @@ namespace CyveNo.Data.Entity
 
             #endregion
             #region Update server response
-            UpdateAssessmentUploadAndEmailStatus(response.MessageClass.AssessmentNo, response.MessageClass.InvoiceNo, response.MessageClass.Status);
+            await UpdateAssessmentUploadAndEmailStatus(response.MessageClass.AssessmentNo, response.MessageClass.InvoiceNo, response.MessageClass.Status);
             #endregion
             return response;
 
@@ -448,7 +456,7 @@ namespace CyveNo.Data.Entity
             MemoryStream strm = new MemoryStream();
             var dbassessment = _context.Assessments.SingleOrDefault(x => x.AssessmentNo == assessmentRefNo);
 
-            var assessmentIncomeSource = _context.GetAssessmentIncomeSourceByAssessmentId(dbassessment.AssessmentId);
+            var assessmentIncomeSource = dbassessment == null ? null : _context.GetAssessmentIncomeSourceByAssessmentId(dbassessment.AssessmentId);
 
             var mailTemplateHelper = new TaxPayerTemplateReader();
             string headerImagePath = mailTemplateHelper.GetServicePath
@@ -547,7 +555,7 @@ namespace CyveNo.Data.Entity
                     }
                     ).FirstOrDefault();
 
-            if (string.IsNullOrEmpty(taxPayer.Email))
+            if (taxPayer == null || string.IsNullOrEmpty(taxPayer.Email))
             {
                 response.MessageClass = new MessageClass
                 {
@@ -556,7 +564,7 @@ namespace CyveNo.Data.Entity
                     Status = false,
                     PayerEmail = null,
                     MailMessage = null,
-                    PayerName = taxPayer.TaxPayerName,
+                    PayerName = taxPayer?.TaxPayerName,
                     PayerReferenceNo = dbassessment.TaxPayerReferenceNumber,
                     PdfAttachment = null
                 };
@@ -697,7 +705,7 @@ namespace CyveNo.Data.Entity
                     response = await SendApprovedReportToRecipentEmail(result);
                 }
 
-                if (result.Count == 0)
+                if (result == null || result.Count == 0)
                 {
                     response.StatusMessage = "There are currently no new assessment generated.";
                     response.Status = true;
@@ -724,7 +732,7 @@ namespace CyveNo.Data.Entity
                     response = await SendApprovedReportToRecipentEmail(agencyAssessments);
                 }
 
-                if (agencyAssessments.Count == 0)
+                if (agencyAssessments == null || agencyAssessments.Count == 0)
                 {
                     response.StatusMessage = "There are currently no new assessment generated.";
                     response.Status = true;
