@@ -224,7 +224,8 @@ namespace CyveNo.Data.Entity
                     {
                         a,
                         b
-                    }).Where(x => x.a.TccNo == tccNo && x.a.TaxPayerReferenceNumber == taxPayerReferenceNumber && x.a.MerchantId == _merchant.MerchantId)
+                    }).Where(x => x.a.TccNo == tccNo && x.a.TaxPayerReferenceNumber == taxPayerReferenceNumber && x.a.MerchantId == _merchant.MerchantId
+                                  && x.b.MerchantId == _merchant.MerchantId)
                     .Select(x=>x.b)
                     .MapToApprovalDto(_merchantCode, TccApprovalTypeEnum.Checker)
                     .FirstOrDefault();
@@ -284,7 +285,8 @@ namespace CyveNo.Data.Entity
 
         public async Task<ResponseData<List<TaxPayerInfo>>> SendApprovedTccInfoToOnlineOldCyveNoPrevious(string approvedTccNo)
         {
-            var data = await _context.TaxCertificates.Where(x => x.TccNo == approvedTccNo)
+            var data = await _context.TaxCertificates.Where(x => x.TccNo == approvedTccNo && x.MerchantId == _merchant.MerchantId
+                                                                  && x.IsApproved == true && !x.IsDeleted)
                 .Select(x => new TaxPayerInfoDataDto
                 {
                     UTIN = x.Utin,
