@@ -83,7 +83,7 @@ namespace CyveNo.Data.Entity
 
                     var result1 = new string(TaxDescription.Reverse().Skip(1).Reverse().ToArray());
 
-                    if (details.AgentUtin != null || !string.IsNullOrEmpty(details.AgentUtin))
+                    if (!string.IsNullOrEmpty(details.AgentUtin))
                     {
                         payertype = "PAYE";
                     }
