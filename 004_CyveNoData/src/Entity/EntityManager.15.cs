@@ -50,7 +50,7 @@ namespace CyveNo.Data.Entity
                     Tax = x.a.TaxPaid
                 }).ToList().OrderByDescending(x => x.Year);
             var signatoryInfo = _context.TaxCertificates
-                .Where(x => x.TccNo == tccNo && x.TaxPayerReferenceNumber == taxPayerReferenceNumber && x.IsApproved == true && x.IsDeleted == false)
+                .Where(x => x.MerchantId == _merchant.MerchantId && x.TccNo == tccNo && x.TaxPayerReferenceNumber == taxPayerReferenceNumber && x.IsApproved == true && x.IsDeleted == false)
                 .Include(x => x.TaxCertificateSignatory)
                 .Select(x => new TccSignatory
                 {
