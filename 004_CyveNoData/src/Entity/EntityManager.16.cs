@@ -280,13 +280,14 @@ namespace CyveNo.Data.Entity
                 var apiServer = GetMerchantLocalSettingValue(MerchantLocalSettingEnum.TaxCalculatorService)
                     .EnsureEndsWith('/');
 
-                var client = new HttpClient();
-                var requestData = new StringContent(JsonConvert.SerializeObject(request), System.Text.Encoding.UTF8, "application/json");
-                HttpResponseMessage responseVal = await client.PostAsync(apiServer + apiRoute, requestData);
-
-                responseVal.EnsureSuccessStatusCode();
-                var content = await responseVal.Content.ReadAsStringAsync();
-                responseData = JsonConvert.DeserializeObject<Response<TaxComputationResultDto>>(content);
+                using (var client = new HttpClient())
+                using (var requestData = new StringContent(JsonConvert.SerializeObject(request), System.Text.Encoding.UTF8, "application/json"))
+                using (HttpResponseMessage responseVal = await client.PostAsync(apiServer + apiRoute, requestData))
+                {
+                    responseVal.EnsureSuccessStatusCode();
+                    var content = await responseVal.Content.ReadAsStringAsync();
+                    responseData = JsonConvert.DeserializeObject<Response<TaxComputationResultDto>>(content);
+                }
             }
             catch (Exception e)
             {
@@ -318,7 +319,7 @@ namespace CyveNo.Data.Entity
             {
                 MerchantName = _merchant.MerchantName,
                 IrsName = GetMerchantLocalSettingValue<string>(MerchantLocalSettingEnum.PlotName) ?? "N/A",
-                RevenueOfficeId = revenueOffice.RevenueOfficeId,
+                RevenueOfficeId = revenueOffice?.RevenueOfficeId ?? 0,
                 RevenueOfficeName = revenueOffice?.RevenueOfficeName,
                 RevenueOfficeAddress = revenueOffice?.RevenueOfficeAddress,
                 RevenueOfficeTelephone = revenueOffice?.RevenueOfficeTelephone,
