@@ -209,7 +209,7 @@ namespace CyveNo.Data.Entity
         {
             var res = new CyveNoResponse();
             var payerGroup = _context.TaxAgents
-                .Where(x => x.TaxAgentUtin != null && agentUtins.Contains(x.TaxAgentUtin) || x.TaxAgentReferenceNumber != null && agentUtins.Contains(x.TaxAgentReferenceNumber))
+                .Where(x => x.TaxAgentUtin != null && x.TaxAgentUtin == agentUtins || x.TaxAgentReferenceNumber != null && x.TaxAgentReferenceNumber == agentUtins)
                 .MapToTaxAgentBasicInfoDto()
                 .ToList();
             if (payerGroup == null || payerGroup.Count == 0)
@@ -239,8 +239,10 @@ namespace CyveNo.Data.Entity
         public CyveNoResponse PostTaxCertificatesReversal(TccReversalApprovalDetails tcc, ServiceUserInfo userInfo)
         {
             var result = new CyveNoResponse();
+            System.Data.Entity.DbContextTransaction transaction = null;
             try
             {
+                transaction = _context.Database.BeginTransaction();
                 var output = _context.TaxCertificates.SingleOrDefault(x => x.MerchantId == _merchant.MerchantId && x.TccNo == tcc.TccNo && x.TaxPayerReferenceNumber == tcc.TaxPayerReferenceNumber && x.IsApproved == true && !x.IsDeleted);
                 if (output == null)
                 {
@@ -367,7 +369,7 @@ namespace CyveNo.Data.Entity
                         }
                         if (tcc.ApprovalStatus == false)
                         {
-                            tccReversal.IsDeleted = false;
+                            tccReversal.IsDeleted = true;
                         }
                     }
                     else
@@ -379,6 +381,7 @@ namespace CyveNo.Data.Entity
 
                 tccReversal.TccApprovalDetails.Add(approval);
                 _context.SaveChanges();
+                transaction.Commit();
 
                 result.Status = true;
                 result.StatusMessage = "Transaction Successful";
@@ -394,6 +397,10 @@ namespace CyveNo.Data.Entity
             {
                 result.StatusMessage = ex.Message;
                 CyveNoLog.LogException(ex);
+            }
+            finally
+            {
+                transaction?.Dispose();
             }
             return result;
         }
