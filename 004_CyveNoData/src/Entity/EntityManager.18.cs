@@ -84,7 +84,8 @@ namespace CyveNo.Data.Entity
                              assessmentObjection.ApprovalCount < assessmentObjection.MaxApprovalCount)
                     {
                         assessmentObjection.ApprovalCount += 1;
-                        assessmentObjection.IsValidated = true;
+                        if (assessmentObjection.ApprovalCount == assessmentObjection.MaxApprovalCount)
+                            assessmentObjection.IsValidated = true;
                         assessmentObjection.IsValid = true;
                     }
                     else if (assessmentObjection.ApprovalCount > assessmentObjection.MaxApprovalCount)
@@ -131,7 +132,6 @@ namespace CyveNo.Data.Entity
                             {
                                 _context.EmployeeAnnualReturns.Remove(single);
                             }
-                            _context.SaveChanges();
                             CyveNoLog.Log.Info(
                                 $"Record was reversed due to reversal request sequel to approval - {data}");
                         }
