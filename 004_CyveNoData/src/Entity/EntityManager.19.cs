@@ -182,6 +182,7 @@ namespace CyveNo.Data.Entity
                         var response1 = await ValidatePayerAsync("PA", payer.FirstName, payer.LastName, payer.Othernames, field.Value);
 
                         var result = await response1.Content.ReadAsAsync<ApiResponse>();
+                        response1.Dispose();
                         if (result != null && result.Succeeded)
                         {
                             Console.WriteLine($"Succeeded: {result.Succeeded}");
@@ -255,9 +256,11 @@ namespace CyveNo.Data.Entity
             return response;
         }
 
+        private static readonly HttpClient _jtbValidationClient = new HttpClient();
+
         public async Task<HttpResponseMessage> ValidatePayerAsync(string payerType, string firstname, string lastname = null, string othername = null, string JTBTin = null)
         {
-            HttpClient client = new HttpClient();
+            HttpClient client = _jtbValidationClient;
             var baseUrl = GetMerchantLocalSettingValue(MerchantLocalSettingEnum.CyveNoSuiteApi);
             var mode = payerType == "AG";
             var jtbApiJson = new
@@ -268,10 +271,12 @@ namespace CyveNo.Data.Entity
                 last_name = lastname,
                 other_name = othername
             };
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, $"{baseUrl}api/v1/PayerRegistration/validate-payer-jtb");
-            request.Content = new StringContent(JsonConvert.SerializeObject(jtbApiJson), Encoding.UTF8, "application/json");//CONTENT-TYPE header
+            using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, $"{baseUrl}api/v1/PayerRegistration/validate-payer-jtb"))
+            {
+                request.Content = new StringContent(JsonConvert.SerializeObject(jtbApiJson), Encoding.UTF8, "application/json");//CONTENT-TYPE header
 
-            return await client.SendAsync(request);
+                return await client.SendAsync(request);
+            }
         }
 
         public string GetFileExtension(string contentType)
