@@ -29,7 +29,7 @@ namespace CyveNo.Data.Entity
             }
             var result = _context.EmployeeAnnualReturns.Where(x =>
                 (x.MerchantId == _merchant.MerchantId) && (x.TaxPayerReferenceNumber == payerReferenceNumber) &&
-                (x.PeriodID == year) && (!x.IsDeleted)).Select(x => new TaxReturnsEmployeeDetails()
+                (x.PeriodID == year) && (!x.IsDeleted)).OrderByDescending(x => x.IsApproved).Select(x => new TaxReturnsEmployeeDetails()
                 {
                     EmployeeReturnsId = x.EmployeeReturnsId,
                     EmployerName = x.TaxAgent.TaxAgentName,
