@@ -297,8 +297,8 @@ public partial class EntityManager : DisposableObject
             {
                 AssessmentId = row.Field<long>("AssessmentId"),
                 FiledDate = row.Field<DateTime>("InitiatedDate"),
-                ValidatedDate = row.Field<DateTime>("ValidatedDate"),
-                ApprovedDate = row.Field<DateTime>("ApprovedDate"),
+                ValidatedDate = row.Field<DateTime?>("ValidatedDate") ?? DateTime.MinValue,
+                ApprovedDate = row.Field<DateTime?>("ApprovedDate") ?? DateTime.MinValue,
                 StatusCode = row.Field<string>("StatusCode"),
                 StatusMessage = row.Field<string>("StatusMessage")
             }).ToList()[0];
