@@ -65,7 +65,8 @@ namespace CyveNo.Data.Entity
                     }
                     catch (Exception ex)
                     {
-                        resonse.Message = mResponse?.Meta?.ServerMsg;
+                        resonse.Message = mResponse?.Meta?.ServerMsg ?? ex.Message;
+                        return resonse;
                     }
 
                 }
@@ -417,7 +418,7 @@ namespace CyveNo.Data.Entity
 
                 #region MSG 15002 Company hasn’t filed returns or proposals for filing returns and not registered for PAYE ( it also take care of staff that isnt registered for PAYE )
 
-                if (latestReturnParsed && latestReturnInt < 2017)
+                if (!latestReturnParsed || latestReturnInt < 2017)
                 {
                     targetList = targetList.EnsureList();
                     targetList.Add(new TccValidationResult
