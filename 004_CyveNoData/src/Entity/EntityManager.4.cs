@@ -44,7 +44,7 @@ namespace CyveNo.Data.Entity
                 }
 
                 if (input.IncomeSourceClassifyId == 4
-                    && userInfo.UserType.IsIn(UserType.SuperAdmin))
+                    && !userInfo.UserType.IsIn(UserType.SuperAdmin))
                 {
                     if(input.StudentAllowRevenueOffices != null && !input.StudentAllowRevenueOffices.Any(n=>userInfo.RevenueOffices.Contains(n.Value)))
                     {
@@ -142,7 +142,7 @@ namespace CyveNo.Data.Entity
                 var maxApprovalCount = GetMerchantLocalSettingValue<int>(MerchantLocalSettingEnum
                     .AssessmentFlow);
                 var assessmentCount =
-                    _context.GetNextAssessmentNo(_merchant.MerchantId, payerReferenceNumber,
+                    _context.GetNextAssessmentNo(_merchant.MerchantId, payer.TaxPayerReferenceNumber,
                         input.Period.Value);
                 var assessment = new Assessment()
                 {
