@@ -37,7 +37,7 @@ namespace CyveNo.Data.Entity
                 var ds = DBUtility.SqlSelectDataSet(cmd, Constants.Conn);
 
 
-                if (string.IsNullOrEmpty(ds.ToString()))
+                if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
                 {
                     result.StatusMessage = "No record to upload";
                     result.StatusCode = "-2";
@@ -148,9 +148,7 @@ namespace CyveNo.Data.Entity
 
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
-                    result.StatusMessage = "Record found";
-                    result.StatusCode = "00";
-                    if (ds.Tables.Count > 1)
+                    if (ds.Tables.Count > 0)
                     {
                     foreach (DataRow item in ds.Tables[0].Rows)
                     {
@@ -221,7 +219,7 @@ namespace CyveNo.Data.Entity
                         taxInfoDlScan.PushChildPaymentInfoDl.Add(childPaymentInfoDl);
                     }
                     }
-                    if (ds.Tables.Count > 1)
+                    if (ds.Tables.Count > 2)
                     {
                     foreach (DataRow item in ds.Tables[2].Rows)
                     {
@@ -253,6 +251,8 @@ namespace CyveNo.Data.Entity
 
 
 
+                        result.StatusMessage = "Record found";
+                        result.StatusCode = "00";
                         result.RecordResponseObject = taxInfoDlScan;
 
                       
