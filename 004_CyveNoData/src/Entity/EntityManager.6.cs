@@ -138,6 +138,7 @@ namespace CyveNo.Data.Entity {
             } catch (Exception ex) {
 
                 response.StatusMessage = ex.Message;
+                response.Status = false;
                 CyveNoLog.LogException(ex);
             }
 
@@ -367,7 +368,7 @@ namespace CyveNo.Data.Entity {
                         Status = true
                     };
                     CyveNoLog.Log.Info($"High net worth reset check: No records found for merchant. Payer: {payerReferenceNumber ?? "null"}");
-                    return noRecordsResponse;
+                    return null;
                 }
 
                 int updatedCount = 0;
