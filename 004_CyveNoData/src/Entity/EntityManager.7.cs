@@ -169,10 +169,20 @@ namespace CyveNo.Data.Entity
 
             AssessmentDisplayItem others1 = null;
             AssessmentDisplayItem others2 = null;
-            foreach (AssessmentDetail detail in assessmentDetails)
+            AssessmentUserRoleTypeEnum? currentRole = null;
+            foreach (AssessmentDetail detail in assessmentDetails.OrderBy(x => x.RoleTypeEnum))
             {
                 var yearIndex = yearIndexList.Single(x => x.Name == detail.AssessmentYear).Value;
                 var role = GetRoleTypeEnumString(detail.RoleTypeEnum);
+                if (currentRole != detail.RoleTypeEnum && others1 != null)
+                {
+                    childItems.Add(others1);
+                    childItems.Add(others2);
+                    others1 = null;
+                    others2 = null;
+                }
+
+                currentRole = detail.RoleTypeEnum;
                 if (others1 == null)
                 {
                     others1 = new AssessmentDisplayItem {ItemName = role + " Values"};
