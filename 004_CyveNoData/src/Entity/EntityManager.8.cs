@@ -204,7 +204,7 @@ namespace CyveNo.Data.Entity
         public TaxAgentAnnualReturnSummaryViewModel GetTaxAgentAnnualReturnsSummary(string taxAgentReferenceNumber, int year)
         {
             return _context.EmployeeAnnualReturns
-                .Where(x => x.TaxAgentReferenceNumber == taxAgentReferenceNumber && x.Year == year).MapToTaxAgentAnnualReturnSummaryViewModels().SingleOrDefault();            
+                .Where(x => x.MerchantId == _merchant.MerchantId && x.TaxAgentReferenceNumber == taxAgentReferenceNumber && x.Year == year && !x.IsDeleted).MapToTaxAgentAnnualReturnSummaryViewModels().SingleOrDefault();            
         }
         public TaxAgentAnnualReturnSummaryViewModel GetTaxAgentMonthlyReturnsSummary(string taxAgentReferenceNumber, int year, int month)
         {
