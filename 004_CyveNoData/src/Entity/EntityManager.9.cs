@@ -163,7 +163,7 @@ namespace CyveNo.Data.Entity
             if (!isApproval)
                 return new List<AgentReturnsApprovalDetails>();
             returnsApprovalDetailsBatcherdList = _context.EmployeeReturnsApprovals.Where(a => a.TaxAgentReferenceNumber == taxAgentReferenceNumber 
-                        && a.Year == year && a.ReturnsType == (int)EmployeeReturnsTypeEnum.Annual)
+                        && a.Year == year && a.ReturnsType == (int)EmployeeReturnsTypeEnum.Annual && a.BatchId == batchId)
                         .MapToAgentReturnsApprovalDetails().ToList();
             if(returnsApprovalDetailsBatcherdList.Any())
             {
@@ -260,7 +260,7 @@ namespace CyveNo.Data.Entity
                 }
 
                 // Create Monthly Deduction Account Here
-                if (input.IsApproval)
+                if (input.IsApproval && input.Status)
                 {
                     _context.EmployeeMonthlyDeductionAccounts.AddRange(filter.MapToEmployeeMonthlyDeductionAccounts(createdBy));
                 }
@@ -299,7 +299,8 @@ namespace CyveNo.Data.Entity
         {
             var employeeAnnualReturn = annualReturn;
 
-            var nextAssessmentCount = _context.GetNextAssessmentNo(_merchant.MerchantId, annualReturn.TaxPayerReferenceNumber, annualReturn.PeriodID);
+            var taxPayerRefNo = string.IsNullOrWhiteSpace(annualReturn.TaxPayerReferenceNumber) ? annualReturn.TaxPayer?.TaxPayerReferenceNumber : annualReturn.TaxPayerReferenceNumber;
+            var nextAssessmentCount = _context.GetNextAssessmentNo(_merchant.MerchantId, taxPayerRefNo, annualReturn.PeriodID);
             var payeUTIN = employeeAnnualReturn.TaxPayer != null ? employeeAnnualReturn.TaxPayer.PayerUtin : employeeAnnualReturn.Utin;
 
             var newAssessment = new Assessment
@@ -309,7 +310,7 @@ namespace CyveNo.Data.Entity
                 AssessmentYear = employeeAnnualReturn.Year,
                 AssessmentCount = nextAssessmentCount,
                 AssessmentNo = $"{payeUTIN}/{employeeAnnualReturn.Year}/{nextAssessmentCount}",
-                TaxPayerReferenceNumber = employeeAnnualReturn.TaxPayerReferenceNumber,
+                TaxPayerReferenceNumber = taxPayerRefNo,
                 PeriodID = employeeAnnualReturn.PeriodID,
                 Months = 12,
                 GrossIncomeEmployer = employeeAnnualReturn.GrossIncome,
@@ -443,6 +444,10 @@ namespace CyveNo.Data.Entity
                         TaxPayable = Math.Round(Convert.ToDecimal(computeResponse.Data.FinalProRatedTaxPayable), 2),
                         TotalReliefs = Math.Round(Convert.ToDecimal(computeResponse.Data.TotalReliefs), 2),
                     });
+                }
+                else
+                {
+                    throw new InvalidOperationException("Tax computation returned no result.");
                 }
             }
 

@@ -139,20 +139,24 @@ namespace CyveNo.Tests.Jobs
         [Fact]
         public void Approved_monthly_returns_open_the_employees_deduction_account()
         {
-            long summaryId;
-            using (var entityManager = new EntityManager("DEMO"))
+            void Upload(int month)
             {
-                var insert = entityManager.InsertMonthlyReturnsTemp(new List<MonthlyReturnsTempDto>
-                    {
-                        new MonthlyReturnsTempDto { StaffId = "EMP001", Utin = "1000000003", Surname = "Bello", Othernames = "Sade", Income = "300000", Pension = "24000", TaxDeducted = "25000" }
-                    }, new AgentReturnsInfoDto { TaxAgentReferenceNumber = Agent, Period = new NameValue<int, int> { Value = 5, Name = 2022 }, PeriodValue = "05/2022" },
-                    new ServiceUserInfo { UserId = 1, Username = "admin@demo.example", Fullname = "Ada Admin" });
-                Assert.True(insert.Status, insert.StatusMessage);
-                summaryId = insert.ResponseObject;
+                long summaryId;
+                using (var entityManager = new EntityManager("DEMO"))
+                {
+                    var insert = entityManager.InsertMonthlyReturnsTemp(new List<MonthlyReturnsTempDto>
+                        {
+                            new MonthlyReturnsTempDto { StaffId = "EMP001", Utin = "1000000003", Surname = "Bello", Othernames = "Sade", Income = "300000", Pension = "24000", TaxDeducted = "25000" }
+                        }, new AgentReturnsInfoDto { TaxAgentReferenceNumber = Agent, Period = new NameValue<int, int> { Value = month, Name = 2022 }, PeriodValue = $"{month:D2}/2022" },
+                        new ServiceUserInfo { UserId = 1, Username = "admin@demo.example", Fullname = "Ada Admin" });
+                    Assert.True(insert.Status, insert.StatusMessage);
+                    summaryId = insert.ResponseObject;
+                }
+
+                new AnnualTaxReturnService().Run("DEMO", summaryId);
             }
 
-            new AnnualTaxReturnService().Run("DEMO", summaryId);
-
+            Upload(5);
             var input = new AnnualReturnsInputViewModel { Year = 2022, Month = 6, ReferenceNumber = Agent, Comments = "Checked", Status = true };
             Assert.Equal("Unknown Returns Information", Post(Validator, input, true).StatusMessage);
             input.Month = 5;
@@ -160,10 +164,19 @@ namespace CyveNo.Tests.Jobs
             input.IsApproval = true;
             Assert.Equal("Transaction Successful", Post(Approver, input, true).StatusMessage);
 
+            // A month rejected at approval opens no deduction account.
+            Upload(4);
+            input = new AnnualReturnsInputViewModel { Year = 2022, Month = 4, ReferenceNumber = Agent, Comments = "Checked", Status = true };
+            Assert.Equal("Transaction Successful", Post(Validator, input, true).StatusMessage);
+            input.IsApproval = true;
+            input.Status = false;
+            Assert.Equal("Transaction Successful", Post(Approver, input, true).StatusMessage);
+
             using (var entityManager = new EntityManager("DEMO"))
             {
-                var deduction = entityManager.GetTaxHistoryForEmployed("DEMOa0000000000000000000000000000003").ToList().Single(x => x.Narration == "May 2022 PAYE Deductions");
-                Assert.Equal(25000m, deduction.Credit);
+                var history = entityManager.GetTaxHistoryForEmployed("DEMOa0000000000000000000000000000003").ToList();
+                Assert.Equal(25000m, history.Single(x => x.Narration == "May 2022 PAYE Deductions").Credit);
+                Assert.DoesNotContain(history, x => x.Narration == "April 2022 PAYE Deductions");
             }
         }
 
