@@ -46,8 +46,8 @@ namespace CyveNo.Data.Entity
             catch (Exception ex)
             {
                 CyveNoLog.LogException(ex);
+                throw;
             }
-            return new List<TccInfo>();
         }
     }
 }
