@@ -66,7 +66,7 @@ namespace CyveNo.Data.Entity
                 else
                 {
                     reversalInfo = _context.TccReversals
-                        .SingleOrDefault(x =>
+                        .SingleOrDefault(x => x.MerchantId == _merchant.MerchantId &&
                             x.TccNo == tcc.TccNo && x.TaxPayerReferenceNumber == tcc.TaxPayerReferenceNumber && !x.IsDeleted);
                 }
 
@@ -178,6 +178,7 @@ namespace CyveNo.Data.Entity
                       join b in this._context.TaxCertificates on a.TccNo equals b.TccNo
                       where
                       a.MerchantId == _merchant.MerchantId &&
+                      b.MerchantId == _merchant.MerchantId &&
                       transOffice.Contains(b.RevenueOfficeId) &&
                       !b.IsDeleted &&
                       !a.IsDeleted && (!isApproval && a.IsValidated == null ||
