@@ -135,6 +135,7 @@ namespace CyveNo.Service.Assessments
                 {
                     response.StatusMessage =
                         $"Insufficient Payments. Assessment Balance for {pAssessments.AssessmentNo} = {remainingBalance:n2}";
+                    response.Status = false;
                     return response;
                 }
 
