@@ -49,6 +49,7 @@ namespace CyveNo.Service.Organisation
             {
                 CyveNoLog.Log.DebugFormat("Processing Approved Tcc to Push Online based on Merchant Through HangfireJobHourly::{merchantName}", merchant.Name);
                
+                _entityManager?.Dispose();
                 _entityManager = new EntityManager(merchant.Value);
 
                 const string q = "[dbo].[SelectApprovedTCCAndPushOnline]";
@@ -68,6 +69,8 @@ namespace CyveNo.Service.Organisation
             var response = new CyveNoResponse();
 
             _merchantCode = merchantCode;
+            _taxPayeResponseList.Clear();
+            _recordExportList = null;
 
             if (!EntityManager.IsMerchantValid(_merchantCode))
             {
@@ -78,6 +81,7 @@ namespace CyveNo.Service.Organisation
 
 
             // Create new instance of Entity Manager
+            _entityManager?.Dispose();
             _entityManager = new EntityManager(_merchantCode);
             _employeeSummary = _entityManager.GetEmployeeAnnualReturnsTempSummary(employeeTempSummaryId);
 
