@@ -24,7 +24,7 @@ using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
-    /// <summary>Individual returns, assessments and their validation (JOBS.md D1-D11, D15, D16), on payers each test registers.</summary>
+    /// <summary>Individual returns, assessments and their validation, on payers each test registers.</summary>
     public class AssessmentTests
     {
         private static readonly Random Random = new Random();
@@ -62,7 +62,7 @@ namespace CyveNo.Tests.Jobs
             EmploymentIncome = new List<TaxPayerReturnsEmploymentInfo> { new TaxPayerReturnsEmploymentInfo { Name = "Acme", EmploymentIncomeSource = new List<TaxReturnsIncomeAmountViewModel> { new TaxReturnsIncomeAmountViewModel { ReturnsId = 1, Amount = employment } } } }
         };
 
-        /// <summary>D1 as the staff API files it: an assessment of the payer's year, its transaction id back.</summary>
+        /// <summary>A return as the staff API files it: an assessment of the payer's year, its transaction id back.</summary>
         private static Guid File(string reference, int periodId, decimal business = 4000000, decimal employment = 1000000)
         {
             using (var entityManager = new EntityManager("DEMO"))

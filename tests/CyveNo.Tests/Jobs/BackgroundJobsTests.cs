@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CyveNo.Tests.Jobs
 {
-    /// <summary>The background jobs that mail: the pending-work digest (J1) and the assessment notice pusher (J2).</summary>
+    /// <summary>The background jobs that mail: the pending-work digest and the assessment notice pusher.</summary>
     public class BackgroundJobsTests
     {
         private const string MailFolder = "/tmp/cyveno-test-mail";

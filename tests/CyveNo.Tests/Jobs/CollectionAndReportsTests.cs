@@ -15,7 +15,7 @@ using Xunit;
 
 namespace CyveNo.Tests.Jobs
 {
-    /// <summary>H1 payment notifications, H2 payment history, I1 tax history, I2 the report service.</summary>
+    /// <summary>Payment notifications, payment history, tax history and the report service.</summary>
     public class CollectionAndReportsTests
     {
         private readonly string Payer = ObjectionTests.NewPayer();

@@ -22,7 +22,7 @@ using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
-    /// <summary>Employer returns (E1–E6), the returns processor (J4) and the PAYE uploads (F1–F3).</summary>
+    /// <summary>Employer returns, the returns processor and the PAYE uploads.</summary>
     public class EmployerReturnsTests : IClassFixture<RemoteServices>
     {
         private const string Agent = "DEMOb0000000000000000000000000000001";
@@ -45,7 +45,7 @@ namespace CyveNo.Tests.Jobs
             return text;
         }
 
-        /// <summary>An annual upload of the agent's, processed (J4) and listed for validation: its batch.</summary>
+        /// <summary>An annual upload of the agent's, processed and listed for validation: its batch.</summary>
         private static TaxAgentAnnualReturnSummaryViewModel Uploaded(int year, int periodId, params AnnualReturnsTempDto[] rows)
         {
             Directory.CreateDirectory(MailFolder);

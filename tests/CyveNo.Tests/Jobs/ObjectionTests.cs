@@ -14,7 +14,7 @@ using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
-    /// <summary>D12 raise an objection, D13 validate and approve it, D14 the objection summary's input check.</summary>
+    /// <summary>Raising an objection, validating and approving it, and the objection summary's input check.</summary>
     public class ObjectionTests
     {
         private readonly string Payer = NewPayer(), Utin;

@@ -26,7 +26,7 @@ using static CyveNo.Tests.Web.WebTestContext;
 
 namespace CyveNo.Tests.Jobs
 {
-    /// <summary>Section G: tax clearance certificates, each test on a payer of its own with approved 2023-2025 assessments.</summary>
+    /// <summary>Tax clearance certificates, each test on a payer of its own with approved 2023-2025 assessments.</summary>
     public class TaxClearanceTests : IClassFixture<RemoteServices>
     {
 
@@ -104,7 +104,7 @@ namespace CyveNo.Tests.Jobs
         private static List<T> Grid<T>(IHttpActionResult result) => ((LoadResult)Body(result)).data.Cast<T>().ToList();
 
         [Fact]
-        public async Task G1_payer_with_approved_assessments_applies_once_a_period()
+        public async Task Payer_with_approved_assessments_applies_once_a_period()
         {
             var prn = Payer();
             var ready = await WebTestContext.Controller<TaxClearanceController>(Officer).TaxClearanceRequirementValidation(prn, 5);
@@ -118,7 +118,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G2_validation_issues_the_certificate_number_and_needs_the_periods_assessment()
+        public void Validation_issues_the_certificate_number_and_needs_the_periods_assessment()
         {
             var prn = Payer();
             Assert.True(Apply(prn).Status);
@@ -139,7 +139,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G2_application_details_show_the_three_years_and_the_queues_reach_the_granted_staff()
+        public void Application_details_show_the_three_years_and_the_queues_reach_the_granted_staff()
         {
             var prn = Payer();
             Assert.True(Apply(prn).Status);
@@ -156,7 +156,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G3_approval_approves_and_queues_the_payers_mail_and_the_push()
+        public void Approval_approves_and_queues_the_payers_mail_and_the_push()
         {
             var prn = Payer();
             var tccNo = Issued(prn);
@@ -170,7 +170,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public async Task G3_refused_certificate_is_withdrawn_and_a_wrong_payer_is_refused()
+        public async Task Refused_certificate_is_withdrawn_and_a_wrong_payer_is_refused()
         {
             var prn = Payer();
             var tccNo = Issued(prn);
@@ -193,7 +193,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public async Task G4_payer_sees_only_approved_certificates_and_their_history()
+        public async Task Payer_sees_only_approved_certificates_and_their_history()
         {
             var prn = Payer();
             var tccNo = Issued(prn);
@@ -207,7 +207,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G5_mail_request_is_queued_and_needs_the_senders_address()
+        public void Mail_request_is_queued_and_needs_the_senders_address()
         {
             var controller = WebTestContext.Controller<TaxClearanceController>();
             controller.Request.Headers.Add("nm", "Kemi Clerk");
@@ -221,7 +221,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public async Task G5_certificate_mail_carries_its_pdf_and_skips_a_nullified_certificate()
+        public async Task Certificate_mail_carries_its_pdf_and_skips_a_nullified_certificate()
         {
             var tccNo = Approved(Payer());
             var nullified = Approved(Payer());
@@ -262,7 +262,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G7_print_data_holds_three_years_and_the_settings_and_refuses_another_payer()
+        public void Print_data_holds_three_years_and_the_settings_and_refuses_another_payer()
         {
             var prn = Payer();
             var tccNo = Approved(prn);
@@ -276,7 +276,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G8_nullification_goes_maker_checker_approver_then_verification_fails()
+        public void Nullification_goes_maker_checker_approver_then_verification_fails()
         {
             var prn = Payer();
             var tccNo = Approved(prn);
@@ -297,7 +297,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G9_push_sends_an_approved_certificate_to_the_older_cyveno_once()
+        public void Push_sends_an_approved_certificate_to_the_older_cyveno_once()
         {
             var prn = Payer();
             var tccNo = Approved(prn);
@@ -311,7 +311,7 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
-        public void G10_status_and_public_check_follow_the_application()
+        public void Status_and_public_check_follow_the_application()
         {
             var prn = Payer();
             var controller = WebTestContext.Controller<TaxClearanceController>();
