@@ -1,5 +1,5 @@
 /*
- * The older CyveNo's bulk intake of approved certificates' payer details (EntityManager.13, the *Previous senders):
+ * The older CyveNo's bulk intake of approved certificates' payer details (EntityManager.TaxCertificates, the *Previous senders):
  * the request shapes and their submission to the older system's service (RemoteCyveNoServiceBaseUrl).
  */
 using System;
