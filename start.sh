@@ -7,7 +7,7 @@ RUN="$ROOT/run"
 mkdir -p "$RUN/nginx-tmp" "$RUN/home" "$RUN/stubs"
 cd "$ROOT"
 
-if [ ! -f 002_CyveNo/src/bin/CyveNo.dll ] || [ -n "$(find . -name '*.cs' -newer 002_CyveNo/src/bin/CyveNo.dll -not -path '*/obj/*' -print -quit)" ]; then
+if [ ! -f CyveNo/src/bin/CyveNo.dll ] || [ -n "$(find . -name '*.cs' -newer CyveNo/src/bin/CyveNo.dll -not -path '*/obj/*' -print -quit)" ]; then
   dotnet build CyveNo.sln -nologo -v:q -clp:NoSummary
 fi
 
@@ -19,7 +19,7 @@ if [ -f "$STUB_EXE" ]; then
   echo $! > "$RUN/stubs.pid"
 fi
 
-nohup fastcgi-mono-server4 --applications=/:"$ROOT/002_CyveNo/src" --socket=tcp:127.0.0.1:9000 \
+nohup fastcgi-mono-server4 --applications=/:"$ROOT/CyveNo/src" --socket=tcp:127.0.0.1:9000 \
   > "$RUN/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 

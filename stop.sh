@@ -6,5 +6,5 @@ RUN="$ROOT/run"
 for p in fastcgi stubs; do
   if [ -f "$RUN/$p.pid" ]; then kill "$(cat "$RUN/$p.pid")" 2>/dev/null; rm -f "$RUN/$p.pid"; fi
 done
-pkill -f "fastcgi-mono-server4.*$ROOT/002_CyveNo/src" 2>/dev/null
+pkill -f "fastcgi-mono-server4.*$ROOT/CyveNo/src" 2>/dev/null
 echo "CyveNo stopped."
