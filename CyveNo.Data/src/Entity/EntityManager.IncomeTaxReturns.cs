@@ -43,7 +43,7 @@ namespace CyveNo.Data.Entity
                     return resp;
                 }
 
-                if (input.IncomeSourceClassifyId == 4
+                if (input.IncomeSourceClassifyId == (int)IncomeSourceClassificationType.Student
                     && !userInfo.UserType.IsIn(UserType.SuperAdmin))
                 {
                     if(input.StudentAllowRevenueOffices != null && !input.StudentAllowRevenueOffices.Any(n=>userInfo.RevenueOffices.Contains(n.Value)))
@@ -54,7 +54,7 @@ namespace CyveNo.Data.Entity
                     }
                 }
 
-                bool isPartialReceiptAssessment = input.IncomeSourceClassifyId == 2;
+                bool isPartialReceiptAssessment = input.IncomeSourceClassifyId == (int)IncomeSourceClassificationType.Employment;
 
                 Assessment existingAssessment = null;
                 var incomeSrcClassId = 0;
@@ -73,7 +73,7 @@ namespace CyveNo.Data.Entity
                         && x.TaxPayerReferenceNumber == payer.TaxPayerReferenceNumber
                         && x.PeriodID == period.PeriodID
                         && x.IsValid
-                        && x.IncomeSourceClassifyId == 2);
+                        && x.IncomeSourceClassifyId == (int)IncomeSourceClassificationType.Employment);
                     if (existingAssessment != null)
                     {
                         existingAssessment.IsValid = false;
