@@ -362,11 +362,6 @@ namespace CyveNo.Data.Entity {
                     .ToList();
 
                 if (allHighNetPersons == null || !allHighNetPersons.Any()) {
-                    var noRecordsResponse = new CyveNoResponse {
-                        StatusMessage = "High net worth is not configured for this merchant yet. Proceeding with assessment using default rules.",
-                        StatusCode = "-1",
-                        Status = true
-                    };
                     CyveNoLog.Log.Info($"High net worth reset check: No records found for merchant. Payer: {payerReferenceNumber ?? "null"}");
                     return null;
                 }
