@@ -51,8 +51,8 @@ namespace CyveNo.Data.Entity
                             BusinessName = row.Field<string>("BusinessName"),
                             TotalIncome = row.Field<decimal>("Income"),
                             TaxPaid = row.Field<decimal>("TaxPaid"),
-                            TaxYear = Convert.ToInt32(row.Field<int>("TaxYear")),
-                            TccProduceTaxYear = Convert.ToInt32(row.Field<int>("TccTaxYear")),
+                            TaxYear = row.Field<int>("TaxYear"),
+                            TccProduceTaxYear = row.Field<int>("TccTaxYear"),
                             TccNo = row.Field<String>("TccNo"),
                             PayerName = row.Field<string>("CourtesyTitle") + " " + row.Field<string>("Lastname") + " " + row.Field<string>("Firstname") + " " + row.Field<string>("Othernames")
 
@@ -67,8 +67,8 @@ namespace CyveNo.Data.Entity
                                           BusinessName = row.Field<string>("BusinessName"),
                                           TotalIncome = row.Field<decimal>("Income"),
                                           TaxPaid = row.Field<decimal>("TaxPaid"),
-                                          TaxYear = Convert.ToInt32(row.Field<int>("TaxYear")),
-                                          TccProduceTaxYear = Convert.ToInt32(row.Field<int>("TccTaxYear")),
+                                          TaxYear = row.Field<int>("TaxYear"),
+                                          TccProduceTaxYear = row.Field<int>("TccTaxYear"),
                                           TccNo = row.Field<String>("TccNo"),
                                           PayerName = row.Field<string>("CourtesyTitle") + " " + row.Field<string>("Lastname") + " " + row.Field<string>("Firstname") + " " + row.Field<string>("Othernames")
                                       };
