@@ -84,7 +84,7 @@ namespace CyveNo.Core.Domain.Dto
             }
         }
         /// <summary>
-        /// Compares only the expiry's year with today's local year; month and day play no part.
+        /// Expired once the expiry's year is before today's local year; month and day play no part.
         /// </summary>
         public bool IsExpired => ExpiryDate.Year < DateTime.Today.Year;
     }
