@@ -76,7 +76,12 @@ namespace CyveNo.Data.Entity
                 if (input.GetUserRoleEnum == AppUserRoleEnum.PlatformOfficer)
                 {
                     var assessment = assessmentObjection.Assessment;
-                    if (assessmentObjection.ApprovalCount == 0)
+                    if (!input.Status)
+                    {
+                        assessmentObjection.IsValidated = false;
+                        assessmentObjection.IsValid = false;
+                    }
+                    else if (assessmentObjection.ApprovalCount == 0)
                     {
                         assessmentObjection.ApprovalCount += 1;
                     }

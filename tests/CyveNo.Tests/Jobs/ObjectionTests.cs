@@ -127,6 +127,17 @@ namespace CyveNo.Tests.Jobs
         }
 
         [Fact]
+        public void An_objection_rejected_at_validation_goes_no_further_and_may_be_raised_again()
+        {
+            var assessment = Approved(2023);
+            var objectionRef = (string)Raise(assessment.AssessmentId).ResponseObject;
+            Assert.Equal("Transaction Successful", Post(Validator, Review(objectionRef, false, false)).StatusMessage);
+            Assert.Equal("unknown assessment objection information", Post(WebTestContext.StaffUser, Review(objectionRef, false)).StatusMessage);
+            Assert.DoesNotContain(objectionRef, Queue(Approver, true));
+            Assert.True(Raise(assessment.AssessmentId).Status);
+        }
+
+        [Fact]
         public void Self_service_portal_reads_the_filing_status_and_the_objections()
         {
             var controller = WebTestContext.Controller<AssessmentController>();
