@@ -302,7 +302,11 @@ namespace CyveNo.Data.Entity
                 }
 
                 //Validate the reversal request
-                if (tcc.AppUserRoleEnum.IsIn(AppUserRoleEnum.Supervisor) && tccReversal.MaxApprovalCount == tccReversal.ApprovalCount)
+                if (tcc.AppUserRoleEnum.IsIn(AppUserRoleEnum.Supervisor) && tcc.ApprovalStatus == false)
+                {
+                    tccReversal.IsDeleted = true;
+                }
+                else if (tcc.AppUserRoleEnum.IsIn(AppUserRoleEnum.Supervisor) && tccReversal.MaxApprovalCount == tccReversal.ApprovalCount)
                 {
                     tccReversal.IsValidated = true;
                 }

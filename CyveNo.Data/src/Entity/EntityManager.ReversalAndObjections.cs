@@ -95,7 +95,11 @@ namespace CyveNo.Data.Entity
                     reversalInfo.ApprovalCount += 1;
                 }
 
-                if (tcc.AppUserRoleEnum.IsIn(AppUserRoleEnum.PostingOfficer) && reversalInfo.MaxApprovalCount == reversalInfo.ApprovalCount)
+                if (tcc.AppUserRoleEnum.IsIn(AppUserRoleEnum.PostingOfficer) && tcc.ApprovalStatus == false)
+                {
+                    reversalInfo.IsDeleted = true;
+                }
+                else if (tcc.AppUserRoleEnum.IsIn(AppUserRoleEnum.PostingOfficer) && reversalInfo.MaxApprovalCount == reversalInfo.ApprovalCount)
                 {
                     reversalInfo.IsValidated = true;
                 }

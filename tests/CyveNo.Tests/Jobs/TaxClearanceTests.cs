@@ -281,9 +281,14 @@ namespace CyveNo.Tests.Jobs
             var prn = Payer();
             var tccNo = Approved(prn);
             var utin = Utin(prn);
-            CyveNoResponse Step(string user, AppUserRoleEnum role) => Body(WebTestContext.Controller<TaxClearanceController>(user).PostTaxClearanceReversal(
-                new TccReversalApprovalDetails { TccNo = tccNo, TaxPayerReferenceNumber = prn, ApprovalStatus = true, ApprovedBy = user, AppUserRoleEnum = role }));
+            CyveNoResponse Step(string user, AppUserRoleEnum role, bool status = true) => Body(WebTestContext.Controller<TaxClearanceController>(user).PostTaxClearanceReversal(
+                new TccReversalApprovalDetails { TccNo = tccNo, TaxPayerReferenceNumber = prn, ApprovalStatus = status, ApprovedBy = user, AppUserRoleEnum = role }));
             Assert.Equal("Record Found", ((dynamic)Body(WebTestContext.Controller<TaxClearanceController>().GetTaxCertificate(tccNo, utin))).StatusMessage);
+
+            // A checker's refusal closes the request; it never reaches the approver.
+            Assert.True(Step(Officer, AppUserRoleEnum.PreApprover).Status);
+            Assert.True(Step(Validator, AppUserRoleEnum.PostingOfficer, false).Status);
+            Assert.DoesNotContain(Grid<TccReversalViewModel>(WebTestContext.Controller<TaxClearanceController>(Approver).GetTaxClearanceReversal(new DataSourceLoadOptions(), true)), x => x.TccNo == tccNo);
 
             Assert.True(Step(Officer, AppUserRoleEnum.PreApprover).Status);
             Assert.Equal("This request cannot be treated. Kindly refresh the page and try again.", Step(Approver, AppUserRoleEnum.Approver).StatusMessage);
