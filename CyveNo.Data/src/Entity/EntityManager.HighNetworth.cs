@@ -330,6 +330,9 @@ namespace CyveNo.Data.Entity {
             }
         }
 
+        // The day of the last tax year reset: the reset runs once on the commence day, so proposals made later that day stay.
+        private static DateTime _taxYearResetDate;
+
         private CyveNoResponse ProcessTaxYearReset(string newTaxYearCommenceDate, decimal sentTotalIncome, string payerReferenceNumber) {
             DateTime parsedNewTaxYearCommenceDate;
             bool isValidDate = DateTime.TryParseExact(
@@ -348,7 +351,8 @@ namespace CyveNo.Data.Entity {
             bool isTaxYearReset = today.Month == parsedNewTaxYearCommenceDate.Month &&
                                  today.Day == parsedNewTaxYearCommenceDate.Day;
 
-            if (isTaxYearReset) {
+            if (isTaxYearReset && _taxYearResetDate != today) {
+                _taxYearResetDate = today;
                 return ResetProposedMinimumIncomeForNewTaxYear(sentTotalIncome, payerReferenceNumber);
             }
 

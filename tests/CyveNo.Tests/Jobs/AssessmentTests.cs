@@ -237,6 +237,15 @@ namespace CyveNo.Tests.Jobs
             await Controller<AssessmentController>(Officer).UpdateHighNetworthPayerStatusAsync(new List<HighNetWorthTaxInfo>
                 { new HighNetWorthTaxInfo { TaxPayerReferenceNumber = payer.Reference, ByWho = "HQ", ProposedMinimumIncome = 15000000, RequestType = 2, ProcessType = 1 } });
             Assert.Equal("All highNetWorth payers reset successfully.", (string)Content(await Controller<AssessmentController>(Officer).ResetAllHighNetworthPayersAsync()).StatusMessage);
+
+            // On the tax year's commence day the proposals reset once; a proposal made later that day stays.
+            var commenceDay = DateTime.Today.ToString("dd-MM-yyyy");
+            using (var entityManager = new EntityManager("DEMO"))
+                entityManager.CheckHighNetworthStatus(12000000, payer.Reference, commenceDay);
+            await Controller<AssessmentController>(Officer).UpdateHighNetworthPayerStatusAsync(new List<HighNetWorthTaxInfo>
+                { new HighNetWorthTaxInfo { TaxPayerReferenceNumber = payer.Reference, ByWho = "HQ", ProposedMinimumIncome = 15000000, RequestType = 2, ProcessType = 1 } });
+            using (var entityManager = new EntityManager("DEMO"))
+                Assert.False(entityManager.CheckHighNetworthStatus(12000000, payer.Reference, commenceDay).Status);
         }
 
         [Fact]
