@@ -366,7 +366,7 @@ namespace CyveNo.Data.Entity
 
             var taxPayer = _context.TaxPayers.SingleOrDefault(x => x.TaxPayerReferenceNumber == dbassessment.TaxPayerReferenceNumber);
 
-            var taxPayerAddress = _context.TaxPayers.Where(x => x.MerchantId == 1 && x.TaxPayerReferenceNumber == dbassessment.TaxPayerReferenceNumber)
+            var taxPayerAddress = _context.TaxPayers.Where(x => x.MerchantId == dbassessment.MerchantId && x.TaxPayerReferenceNumber == dbassessment.TaxPayerReferenceNumber)
                 .Join(
                     _context.Addresses,
                     t => t.AddressId,
@@ -537,7 +537,7 @@ namespace CyveNo.Data.Entity
 
             var taxPayer = _context.TaxPayers.SingleOrDefault(x => x.TaxPayerReferenceNumber == dbassessment.TaxPayerReferenceNumber);
 
-            var taxpayerAddress = _context.TaxPayers.Where(x => x.MerchantId == 1 && x.TaxPayerReferenceNumber == dbassessment.TaxPayerReferenceNumber)
+            var taxpayerAddress = _context.TaxPayers.Where(x => x.MerchantId == dbassessment.MerchantId && x.TaxPayerReferenceNumber == dbassessment.TaxPayerReferenceNumber)
                 .Join(
                     _context.Addresses,
                     t => t.AddressId,
