@@ -41,7 +41,7 @@ namespace CyveNo.Data.Entity
                 .MapToTccDto(_merchantCode).DeferredSingleOrDefault().FutureValue();
 
             var taxInfos = _context.TaxCertificatePaymentDetails.Join(_context.Assessments, a => a.AssessmentId,
-                    b => b.AssessmentId, (a, b) => new { a, b }).Where(x => x.a.TccNo == tccNo && x.b.IsDeleted == false && x.b.IsApproved == true)
+                    b => b.AssessmentId, (a, b) => new { a, b }).Where(x => x.a.TccNo == tccNo && x.b.MerchantId == _merchant.MerchantId && x.b.TaxPayerReferenceNumber == taxPayerReferenceNumber && x.b.IsDeleted == false && x.b.IsApproved == true)
                 .Select(x => new TccInfo
                 {
                     ReceiptNo = x.a.PaymentReceipt,

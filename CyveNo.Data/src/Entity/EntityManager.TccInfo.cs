@@ -26,6 +26,7 @@ namespace CyveNo.Data.Entity
                         a,
                         b
                     }).Where(x => x.a.TccNo == tccNo
+                    && x.b.MerchantId == _merchant.MerchantId
                     && x.b.IsDeleted == false
                     && x.b.IsApproved == true
                     ).Select(x => new TccInfo
